@@ -1,0 +1,26 @@
+using TelbeRen.ValiFrame.Base.Drawing;
+using TelbeRen.ValiFrame.Base.Extensions;
+
+namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
+{
+	/// <summary>
+	/// Calibration fixture that is both an SMA data receiver and transmitter; the default
+	/// descriptions are built from Description.
+	/// </summary>
+	public abstract class CalibrationChannel : TelbeRen.ValiFrame.Base.Drawing.Group, ISmaDataReceiver, ISmaDataTransmitter, IDescribable
+	{
+		public abstract TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair DataInputs { get; }
+		public abstract TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair DataOutputs { get; }
+		public abstract string Description { get; }
+
+		public virtual string DataOutputsDescription
+		{
+			get { return "Tx+ and Tx- of " + Description; }
+		}
+
+		public virtual string DataInputsDescription
+		{
+			get { return "Rx+ and Rx- of " + Description; }
+		}
+	}
+}
