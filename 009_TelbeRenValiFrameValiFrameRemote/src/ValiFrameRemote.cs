@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using TelbeRen.ValiFrame.VFSequence;
 using TelbeRen.ValiFrame.Logging;
 
 namespace TelbeRen.ValiFrame.ValiFrameRemote
