@@ -19,6 +19,27 @@ namespace TelbeRen.ValiFrame.Instruments
         Bit7 = 1 << 0x7
     } ;
 
+    public static class BitMaskExtensions
+    {
+        /// <summary>
+        /// The bit as a register byte.
+        /// </summary>
+        public static byte Mask(this BitMaskE bit)
+        {
+            return (byte)bit;
+        }
+    }
+
+    /// <summary>
+    /// Fields of the TRAINING_PATTERN_SET register (0x00102).
+    /// </summary>
+    public static class DPAuxTRAINING_PATTERN_SET
+    {
+        public const BitMaskE SCRAMBLING_DISABLE = BitMaskE.Bit5;
+        public const byte LINK_QUAL_PATTERN_SET_mask = 0x0C;     //Bits 3:2
+        public const int LINK_QUAL_PATTERN_SET_offset = 2;
+    }
+
     public enum DPCD_DataRateIndicatorE
     {   
         /// <summary>
@@ -211,6 +232,15 @@ namespace TelbeRen.ValiFrame.Instruments
         public bool ClockRecoveryDone;
         public bool EqualizationDone;
         public bool SymbolLocked;
+
+        /// <summary>
+        /// Number of status bytes read: one holds lanes 0-1, two hold lanes 0-3.
+        /// </summary>
+        public enum LaneStateIndicatorSize
+        {
+            Half = 1,
+            Full = 2
+        }
 
         public DPCD_LaneStateIndicator(bool crState, bool eqState, bool slState)
         {

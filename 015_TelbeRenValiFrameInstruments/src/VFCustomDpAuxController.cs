@@ -195,7 +195,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 		public bool GetInterLaneAlignState() //Return false when not all lanes are aligned on a symbol boundary.
 		{
-			DPCD_AddressE address = DPCD_AddressE.DP_LANE_ALIGN_STATUS_UPDATED;
+			DPCD_AddressE address = DPCD_AddressE.LANE_ALIGN_STATUS_UPDATED;
 			// Bit 0 of the align status byte is the inter-lane alignment flag.
 			byte response = DpcdRead((uint)address, 1)[0];
 			return ((response & 0x1) > 0) ? true : false;
@@ -215,9 +215,8 @@ namespace TelbeRen.ValiFrame.Instruments
 
 			uint registerAddress;
 
-            // Each lane's counter is at the lane 0 address plus the lane index. Example: lane 2
-            // reads from LSB address + 2.
-            registerAddress = (uint)((int)DPCD_AddressE.DP_BER_COUNTER_LANE0_LSB + lane);
+            // Each lane's counter takes two bytes, so lane N reads from the lane 0 address + 2N.
+            registerAddress = (uint)((int)DPCD_AddressE.SYMBOL_ERROR_COUNT_LANE0 + 2 * lane);
             
             try
 			{
@@ -307,7 +306,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			}
 			try
 			{
-				uint address = (uint)DPCD_AddressE.DP_TRAINING_PATTERN_SET;
+				uint address = (uint)DPCD_AddressE.TRAINING_PATTERN_SET;
 				byte[] registerContent = new byte[1];
 
 				if ( scramblingDisabled )
@@ -334,7 +333,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			}
 			try
 			{
-				uint address = (uint)DPCD_AddressE.DP_TRAINING_PATTERN_SET;
+				uint address = (uint)DPCD_AddressE.TRAINING_PATTERN_SET;
 				byte[] registerContent = new byte [ 1 ];
 
 				if ( scramblingDisabled )
@@ -364,7 +363,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			}
 			try
 			{
-				uint address = (uint)DPCD_AddressE.DP_SET_COMPLIANCE_STATE;
+				uint address = (uint)DPCD_AddressE.LINK_QUAL_LANE0_SET;
 				byte[] registerContent = new byte [ 1 ];
 				// Per-lane compliance registers are consecutive, starting at the lane 0 address.
 				address += (uint)lane;
@@ -386,7 +385,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			}
 			try
 			{
-				uint address = (uint)DPCD_AddressE.DP_SET_COMPLIANCE_STATE;
+				uint address = (uint)DPCD_AddressE.LINK_QUAL_LANE0_SET;
 				byte p = (byte)pattern;
 				// Writes the same pattern to four consecutive per-lane registers in one transfer.
 				// Only DoNotConnect is checked here, so the connect-on-demand path is still
@@ -438,7 +437,7 @@ namespace TelbeRen.ValiFrame.Instruments
 				// The lane count goes in the byte right after the link rate, so both are written
 				// in a single 2-byte write.
 				bufferWrite [ 1 ] = (byte)laneCount;
-				DpcdWrite ( (uint)DPCD_AddressE.DP_LINK_BW_SET, bufferWrite );
+				DpcdWrite ( (uint)DPCD_AddressE.LINK_BW_SET, bufferWrite );
 				if ( eDp )
 				{
 					// Only the first of the 8 bytes read is tested. A zero there selects the
@@ -475,7 +474,7 @@ namespace TelbeRen.ValiFrame.Instruments
 							default:
 								throw new Exception("Data Rate not supported!");
 						}
-						DpcdWrite( (uint)DPCD_AddressE.DP_LINK_BW_SET_EXTENDED, dpLinkBwSetExtended );
+						DpcdWrite( (uint)DPCD_AddressE.LINK_RATE_SET, dpLinkBwSetExtended );
 					}
 				}
 			}
@@ -508,7 +507,7 @@ namespace TelbeRen.ValiFrame.Instruments
 					// neighbouring fields.
 					bufferWrite [ i ] = (byte)( voltageLevel + ( PreEmphasisLevel << 3 ) );									
 				}
-				DpcdWrite((uint)DPCD_AddressE.DP_TRAINING_LANEC_SET, bufferWrite);
+				DpcdWrite((uint)DPCD_AddressE.TRAINING_LANE0_SET, bufferWrite);
 			}
 			catch ( Exception exc )
 			{
@@ -530,7 +529,7 @@ namespace TelbeRen.ValiFrame.Instruments
 				{
 					bufferWrite[i] = (byte)txEqPreset; //TX_FFE Preset		
 				}
-				DpcdWrite((uint)DPCD_AddressE.DP_TRAINING_LANEC_SET, bufferWrite);
+				DpcdWrite((uint)DPCD_AddressE.TRAINING_LANE0_SET, bufferWrite);
 			}
 			catch ( Exception exc )
 			{
@@ -678,8 +677,8 @@ namespace TelbeRen.ValiFrame.Instruments
 			try
 			{
 				// Bit 4 of the downspread control register enables spread-spectrum clocking.
-				if (SscEnabled) { DpcdWrite(DPCD_AddressE.DP_DOWNSPREAD_CTRL, new byte[1] { 0x10 }); }
-				else { DpcdWrite(DPCD_AddressE.DP_DOWNSPREAD_CTRL, new byte[1] { 0 }); }
+				if (SscEnabled) { DpcdWrite(DPCD_AddressE.DOWNSPREAD_CTRL, new byte[1] { 0x10 }); }
+				else { DpcdWrite(DPCD_AddressE.DOWNSPREAD_CTRL, new byte[1] { 0 }); }
 			}
 			catch (Exception exc)
 			{
@@ -696,7 +695,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			try
 			{
 				// Each status byte covers two lanes, so more than 2 lanes needs a second byte.
-				return DpcdRead((uint)DPCD_AddressE.DP_ADJUST_REQUEST_LANE0_1, (uint)( ( laneCount <= 2 ) ? 1 : 2));
+				return DpcdRead((uint)DPCD_AddressE.ADJUST_REQUEST_LANE0_1, (uint)( ( laneCount <= 2 ) ? 1 : 2));
 			}
 			catch ( Exception exc )
 			{
@@ -714,7 +713,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			}
 			try
 			{
-				return DpcdRead((uint)DPCD_AddressE.DP_GENERAL_PG_LINKSTATUSFILD_1, 6);
+				return DpcdRead((uint)DPCD_AddressE.LANE0_1_STATUS, 6);
 			}
 			catch ( Exception exc )
 			{
@@ -739,7 +738,7 @@ namespace TelbeRen.ValiFrame.Instruments
 				registerContent [ 0 ] = 2;
 			}
 
-			DpcdWrite ( DPCD_AddressE.USBC_DP_PWR_STATE, registerContent );
+			DpcdWrite ( DPCD_AddressE.SET_POWER, registerContent );
 		}
 
 		public void SetDpPwr( UInt16 something ) 
@@ -786,7 +785,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			}
 			
 			        
-			byte[] registerContent = DpcdRead((uint)DPCD_AddressE.DP_LANE0_1_STATUS, registerLength);
+			byte[] registerContent = DpcdRead((uint)DPCD_AddressE.LANE0_1_STATUS, registerLength);
 			if (registerContent.Length == 0)
 			{
 				// An empty offline read is replaced by zeros, so every flag reads as false instead
