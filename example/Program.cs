@@ -32,6 +32,8 @@ static class Program
         IVFInstrument instrument = instance as IVFInstrument;
         try
         {
+            if (instance.GetType().GetMethod("LoadCustomBerReader") != null)
+                Console.WriteLine("LoadCustomBerReader -> " + Format(Invoke(instance, "LoadCustomBerReader", new[] { AppDomain.CurrentDomain.BaseDirectory })));
             if (instrument != null)
             {
                 instrument.DoNotConnect = offline;
