@@ -363,12 +363,11 @@ namespace TelbeRen.ValiFrame.Instruments
                 configElement.SetAttribute("dutTxTargetPreset64", Gen6DutTxTargetPreset.ToString());
             }
 
-            // Suffix rule: "" for 3.0, "16" for 4.0, "32" for 5.0 and also for 6.0, so with
-            // cursors on under 6.0 the override lands on dutTxTargetPreset32 rather than the 64
-            // attribute.
+            // Suffix rule: "" for 3.0, "16" for 4.0, "32" for 5.0 and "64" for 6.0.
             string gen4And5PresetAttributeSuffix = "";
             if (SpecVersion == PCIeSpecVersionE.V_4_0) { gen4And5PresetAttributeSuffix = "16"; }
-            else if (SpecVersion >= PCIeSpecVersionE.V_5_0) { gen4And5PresetAttributeSuffix = "32"; }
+            else if (SpecVersion == PCIeSpecVersionE.V_5_0) { gen4And5PresetAttributeSuffix = "32"; }
+            else if (SpecVersion >= PCIeSpecVersionE.V_6_0) { gen4And5PresetAttributeSuffix = "64"; }
             // When cursors are used, the target preset attribute for the current version is
             // overwritten with "Cursor". This must come after the preset blocks above, or the
             // preset value written there would replace it.

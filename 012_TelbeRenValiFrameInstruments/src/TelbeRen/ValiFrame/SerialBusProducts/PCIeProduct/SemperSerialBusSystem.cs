@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using TelbeRen.ValiFrame.Instruments;
-using TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups;
 
 namespace TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct
 {
