@@ -197,7 +197,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             string workBookTemplate = Properties.Resources.WorkBookTemplate;
 
             // Replace template placeholders with actual workbook content
-            workBookTemplate = workBookTemplate.Replace("[FIRSTPROCEDUREID]", m_TableDataList[0].Name);
+            workBookTemplate = workBookTemplate.Replace("[FIRSTPROCEDUREID]", m_TableDataList[0].NameForExportWithoutSpecialChars);
             // Removes every ".html" in the file name, not only the extension at the end.
             workBookTemplate = workBookTemplate.Replace("[HEADTITLE]", m_WorkBookName.Replace(".html", ""));
             workBookTemplate = workBookTemplate.Replace("[STYLESHEET]", Properties.Resources.StyleSheet);
