@@ -23,8 +23,6 @@ namespace TelbeRen.ValiFrame.Base
     /// <summary>A value with its uncertainty.</summary>
     public class VFUncertainValue : VFValue
     {
-        public VFUncertainValue(double value, double uncertainty) : base(value) { Uncertainty = uncertainty; }
-        public double Uncertainty { get; set; }
     }
 
     public static class VFCulture
