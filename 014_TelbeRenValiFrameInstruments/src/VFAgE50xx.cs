@@ -1314,7 +1314,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":CALC" + channel + ":TRAC" + trace + ":EQU:TEXT " + text);
+            SendCommand(":CALC" + channel + ":TRAC" + trace + ":EQU:TEXT \"" + text + "\"");
         }
 
         /// <summary>
@@ -1955,7 +1955,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:LAB " + name);
+            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:LAB \"" + name + "\"");
         }
 
         /// <summary>
@@ -2003,7 +2003,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":LAB " + label);
+            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":LAB \"" + label + "\"");
         }
 
         /// <summary>
