@@ -108,8 +108,9 @@ MMEM:STOR:CKIT# s|MMEM:LOAD:CKIT# f|MMEM:STOR:IMAG s|MMEM:CAT q|MMEM:MDIR s|MMEM
         private void Session(TcpClient client)
         {
             using (client)
-            using (Stream stream = new BufferedStream(client.GetStream()))
+            using (NetworkStream network = client.GetStream())
             {
+                Stream stream = new BufferedStream(network);
                 try
                 {
                     string line;
@@ -121,9 +122,7 @@ MMEM:STOR:CKIT# s|MMEM:LOAD:CKIT# f|MMEM:STOR:IMAG s|MMEM:CAT q|MMEM:MDIR s|MMEM
                         catch (Exception) { reply = Error(-200, "Execution error"); }
                         if (reply != null)
                         {
-                            stream.Write(reply, 0, reply.Length);
-                            stream.WriteByte((byte)'\n');
-                            stream.Flush();
+                            network.Write(reply.Concat(new[] { (byte)'\n' }).ToArray(), 0, reply.Length + 1);
                         }
                     }
                 }
