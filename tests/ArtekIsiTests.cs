@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Devices;
 using TelbeRen.ValiFrame.Instruments;
@@ -20,9 +19,11 @@ namespace TelbeRen.ValiFrame.Tests
         public ArtekIsiTests()
         {
             Directory.CreateDirectory(m_dir);
-            m_socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Pty("A") + " pty,raw,echo=0,link=" + Pty("B")) { UseShellExecute = false });
-            for (int i = 0; i < 100 && !File.Exists(Pty("B")); i++)
-                Thread.Sleep(50);
+            // socat links a pty before making it raw: wait until it is transferring.
+            m_socat = Process.Start(new ProcessStartInfo("socat", "-d -d pty,raw,echo=0,link=" + Pty("A") + " pty,raw,echo=0,link=" + Pty("B")) { UseShellExecute = false, RedirectStandardError = true });
+            while (!m_socat.StandardError.ReadLine().Contains("starting data transfer loop"))
+            {
+            }
             m_device = new ArtekIsiDevice(Pty("B"));
         }
 
