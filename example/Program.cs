@@ -15,6 +15,8 @@ static class Program
 
     static int Main(string[] args)
     {
+        if (args.Length > 0 && args[0] == "connections")
+            return Connections.Run(args.Skip(1).ToArray());
         List<string> rest = args.ToList();
         bool offline = rest.Remove("--offline");
         if (rest.Count < 2)

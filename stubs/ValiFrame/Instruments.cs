@@ -96,6 +96,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
     public class VFInstrumentCommandNotSupportedException : VFInstrumentException
     {
+        public VFInstrumentCommandNotSupportedException() : base("The command is not supported.") { }
         public VFInstrumentCommandNotSupportedException(string message) : base(message) { }
     }
 }

@@ -56,7 +56,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             // reverse.
             switch (productType)
             {
-                case PCIeProductTypeE.Endpoint:
+                case PCIeProductTypeE.GenericEndPoint:
                     m_Rx = m_Cbb.Rx;
                     m_Tx = m_Clb.Tx;
                     return di;

@@ -103,8 +103,8 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         {
             switch (config.DataGeneratorType)
             {
-                case DataGeneratorE.M8020AM8040A:
-                case DataGeneratorE.M8020AM8040ANoDeemp:
+                case DataGeneratorE.JBERT_M8020A:
+                case DataGeneratorE.JBERT_M8040A:
                     return new M8000AGroup(config);
 
                 default:

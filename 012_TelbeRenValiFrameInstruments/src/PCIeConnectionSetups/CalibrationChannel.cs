@@ -1,5 +1,4 @@
 using TelbeRen.ValiFrame.Base.Drawing;
-using TelbeRen.ValiFrame.Base.Extensions;
 
 namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 {

@@ -1,7 +1,7 @@
 using System.Drawing;
 using TelbeRen.ValiFrame.Base.Drawing;
 using TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups;
-using static TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
+using TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
 
 namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 {

@@ -1,6 +1,6 @@
 using TelbeRen.ValiFrame.Base.Drawing;
 using TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups;
-using static TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
+using TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
 
 namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 {

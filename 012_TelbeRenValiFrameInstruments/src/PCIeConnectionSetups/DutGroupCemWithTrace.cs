@@ -17,7 +17,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         {
             // Only generic add-in cards and generic root complexes are handled; any other product
             // type throws NotImplementedException with the type name.
-            if (config.PCIeProductType == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeProductTypeE.GenericAddInCard)
+            if (config.PCIeProductType == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeProductTypeE.GenericEndPoint)
             {
                 m_DutCemGroup = new DutGroupCbb(config.Version, isM2);
             }
@@ -93,6 +93,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         {
             m_TraceGroup.PlaceElements();
             m_DutCemGroup.PlaceElements();
+            m_DescriptionBuilder.Append(m_DutCemGroup.ConnectionInstructions);
             // The trace is scaled to half the board group's width, e.g. a 300-wide board group
             // gives a 150-wide trace; this must follow both PlaceElements calls so FinalSize is
             // known.

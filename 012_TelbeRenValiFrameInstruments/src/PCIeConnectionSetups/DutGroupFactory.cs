@@ -169,7 +169,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
                         {
                             return new DutGroupClb(config.Version, true);
                         }
-                        else if (config.PCIeProductType == PCIeProductTypeE.GenericEndpoint)
+                        else if (config.PCIeProductType == PCIeProductTypeE.GenericEndPoint)
                         {
                             return new DutGroupCbb(config.Version, true);
                         }

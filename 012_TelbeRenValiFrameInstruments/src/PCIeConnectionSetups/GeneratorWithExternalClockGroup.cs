@@ -38,6 +38,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             // The external clock instructions come before the BERT's own, ahead of the clock
             // links.
             m_DescriptionBuilder.Append(m_ExternalClockGroup.ConnectionInstructions);
+            m_DescriptionBuilder.Append(m_BertGroup.ConnectionInstructions);
 
             if (m_UseN4880A)
             {

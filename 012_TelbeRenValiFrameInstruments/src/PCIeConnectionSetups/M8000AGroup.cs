@@ -69,9 +69,9 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			m_IsM8020A = config.DataGeneratorType == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.DataGeneratorE.JBERT_M8020A;
 			m_BlockCapType = GetBlockCapType(config.DataGeneratorType);
 
-			// NONE and M8041A_0G5 both leave m_UseTrace false and m_TraceGroup null, so every
+			// No_Trace and M8041A_0G5 both leave m_UseTrace false and m_TraceGroup null, so every
 			// later trace branch is skipped.
-			if (config.Trace == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeAllTracesE.NONE ||
+			if (config.Trace == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeAllTracesE.No_Trace ||
 				config.Trace == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeAllTracesE.M8041A_0G5)
 			{
 				// Ignore unused traces.
@@ -391,8 +391,8 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 				m_DescriptionBuilder.AppendDifferentialConnection("the " + m_BlockCapType + " blocking capacitors", m_TraceGroup.DataInputsDescription);
 				this.DrawingObjects.AddConnectionsOnTop(TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialConnection.MakeAutoShaped(m_BlockCapOutputs, m_TraceGroup.DataInputs));
 
-				m_DescriptionBuilder.Append(m_TraceGroup.ConnectionInstructions);
 				this.DrawingObjects.AddConnectionsOnTop(m_TraceGroup.GetConnections());
+				m_DescriptionBuilder.Append(m_TraceGroup.ConnectionInstructions);
 			}
 
 			if(m_Redriver != null)

@@ -1,7 +1,6 @@
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Base.Drawing;
 using TelbeRen.ValiFrame.Base.Serialization;
-using TelbeRen.ValiFrame.ExtensionMethods;
 using TelbeRen.ValiFrame.Logging;
 using TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
 using System;
@@ -129,7 +128,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
         private PCIeAllTracesE GetGen2Trace()
         {
-            if (M8048AIsiChannel != PCIeConnections_M8048AIsiChannelE.None)
+            if (M8048AIsiChannel != PCIeConnections_M8048AIsiChannelE.Ch0_None)
             {
                 return PCIeAllTracesE.M8048A_002;
             }
@@ -161,7 +160,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         {
             // A non ASIC DUT with a hardware trace selected reports the hardware trace before the
             // fixture is checked.
-            if (!IsAsicDut && PCIe4IsiTrace == IsiAdjustmentE.HW_Trace)
+            if (!IsAsicDut && PCIe4IsiTrace == IsiAdjustmentE.HwTrace)
             {
                 return PCIeAllTracesE.HW_Trace;
             }

@@ -2,6 +2,8 @@ using TelbeRen.ValiFrame.Sequence;
 
 namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 {
+    using Base = TelbeRen.ValiFrame.Base;
+
     public class PCIeConnections : IVFConnectionProvider
     {
         internal const float DefaultInstrumentWidth = 480f;

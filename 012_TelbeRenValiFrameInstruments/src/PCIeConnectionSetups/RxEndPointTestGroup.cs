@@ -33,7 +33,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             m_PowerSupplyGroup = PowerSupplyGroupFactory.Get(config.UsePowerSwitch, config.PowerSwitchChannel);
             m_DrawingObjects.Add(m_PowerSupplyGroup);
 
-            m_NeedClockConnection = config.ClockMode != PCIeClockModeType.NoClock;
+            m_NeedClockConnection = config.ClockMode != TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeConnections_ClockModeE.NoClock;
         }
 
         public override void PlaceElements()

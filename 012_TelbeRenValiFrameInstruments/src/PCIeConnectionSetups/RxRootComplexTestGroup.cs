@@ -35,8 +35,8 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             m_PowerSupplyGroup = PowerSupplyGroupFactory.Get(config.UsePowerSwitch, config.PowerSwitchChannel);
             m_DrawingObjects.Add(m_PowerSupplyGroup);
 
-            // A clock cable is drawn only when the clock mode is not Pcle.
-            m_NeedClockConnection = config.ClockMode != ClockModeE.Pcle;
+            // A clock cable is drawn only when the clock mode is not NoClock.
+            m_NeedClockConnection = config.ClockMode != TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeConnections_ClockModeE.NoClock;
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Base.Drawing;
-using TelbeRen.ValiFrame.ExtensionMethods;
 using TelbeRen.ValiFrame.Logging;
 using TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
 
@@ -207,6 +206,14 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         public GenericDut(string root) : base("Boards\\GenericDUT.vfi", root)
         {
             m_Description = "Generic DUT";
+        }
+    }
+
+    public class HWTrace : Board
+    {
+        public HWTrace(string root) : base("Boards\\HWTrace.vfi", root)
+        {
+            m_Description = "Hardware Trace";
         }
     }
 

@@ -27,7 +27,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
                         return new M8048TraceGroup(config);
                     }
 
-                case PCIeAllTracesE.None:
+                case PCIeAllTracesE.No_Trace:
                     return new PickUpTeeTraceGroup();
             }
 
@@ -56,7 +56,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
                     return HWTraceGroup.GetAsVarIsiPairGroup(config.PCIe45HwIsiTraceNumber);
                 }
 
-                if (config.PCIe45AsicFixture == PCIeConnections_AsicFixturesE.pogo_pin)
+                if (config.PCIe45AsicFixture == PCIe4FixtureE.pogo_pin)
                 {
                     return HWTraceGroup.GetAsVarIsiPairGroup(config.PCIe45HwIsiTraceNumber);
                 }

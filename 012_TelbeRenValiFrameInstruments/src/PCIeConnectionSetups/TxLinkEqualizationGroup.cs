@@ -3,6 +3,7 @@ using System.Linq;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Base.Drawing;
 using TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
+using PCIeProduct = TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
 
 namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 {

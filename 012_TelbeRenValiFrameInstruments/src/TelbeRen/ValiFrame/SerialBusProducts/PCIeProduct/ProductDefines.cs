@@ -260,6 +260,10 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct
 
     [EnumDisplayName("BIT CEM Connector + M8048A")]
     BitCemConnM8048A,
+
+    NotSet,
+
+    pogo_pin,
   }
 
   public enum PCIe4AsicChannelE
@@ -585,6 +589,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct
     M2_CLB_CBB = 15,
     M2_CBB_DUT = 16,
     M2_CLB_DUT = 17,
+    Fixture_RootComplex = 18,
   }
 
   public enum PCIeConnections_CalibrationBoardTypeE
@@ -598,6 +603,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct
     No_Channel = 0,
     Short_Channel = 1,
     Long_Channel = 2,
+    Calibration_Host = 3,
   }
 
   /// <summary>
@@ -624,6 +630,7 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct
     JB_PatGen_N4880A = 3,
     External_100MHz_Clean_Clock = 4,
     External_100MHz_SSC_Clock = 5,
+    NoClock = 6,
   }
 
   public enum PCIeConnections_DsoModeE

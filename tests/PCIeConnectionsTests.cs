@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using TelbeRen.ValiFrame.Base;
+using TelbeRen.ValiFrame.Base.Drawing;
+using TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups;
+using TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
+using Xunit;
+
+namespace TelbeRen.ValiFrame.Tests
+{
+    public class PCIeConnectionsTests
+    {
+        const string Channels = "CoupledAwgOutputChannelIdentifiers=;DataGeneratorOutputChannelName=M1.DataOut1;DataGeneratorInputChannelName=M1.DataIn1;";
+
+        /// <summary>The connection string for "Member=value;..." settings.</summary>
+        internal static string Config(string settings)
+        {
+            return "<PCIeConnectionConfiguration>" + string.Concat(settings.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(s => s.Split('=')).Select(s => "<" + s[0] + ">" + s[1] + "</" + s[0] + ">")) + "</PCIeConnectionConfiguration>";
+        }
+
+        internal static VFConnectionSetup Setup(string settings)
+        {
+            return new PCIeConnections(Path.GetTempPath()).CreateConnectionSetup(Config(settings));
+        }
+
+        /// <summary>Every wire, as "from -> to colour", through all groups.</summary>
+        internal static List<string> Wires(IEnumerable<VFDrawingObject> objects)
+        {
+            var wires = new List<string>();
+            foreach (VFDrawingObject o in objects)
+            {
+                var wire = o as VFConnection;
+                if (wire != null && wire.From != null)
+                    wires.Add(wire.From.Name + " -> " + wire.To.Name + " " + wire.LineColor.Name);
+                else if (o is VFDrawingInstrument)
+                    wires.AddRange(Wires(((VFDrawingInstrument)o).DrawingObjects));
+            }
+            return wires;
+        }
+
+        internal static string[] Lines(VFConnectionSetup setup)
+        {
+            return Regex.Matches(setup.Description, @"\\cf\d+ (.*?)\\par").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        [Fact]
+        public void CalibrationThroughCbbAndClbWiresGeneratorTraceBoardsAndScope()
+        {
+            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;Version=Gen3;DiagramType=Calibration;DsoMode=Direct_1AndDirect_2;ChannelMode=Long_Channel;BoardSetup=CBB_CLB;" + Channels);
+            Assert.Equal(new[]
+            {
+                "Out -> Long Data In+ Black", "Out -> Long Data In- Black",
+                "Back Data Out+ -> Rx+ Blue", "Back Data Out- -> Rx- Blue", "Tx+ -> Ch1 Purple", "Tx- -> Ch3 Purple",
+            }, Wires(setup.DrawingObjects));
+            Assert.Equal(new[]
+            {
+                "- Use channel M1.DataOut1 of the M8020A as data output and M1.DataIn1 as data input.",
+                "- Mount the N9398C blocking capacitors to DATA OUT and DATA OUT BAR of M8020A.",
+                "- Connect the N9398C blocking capacitors to Long Data In+ and Long Data In- of N4915A-014 ISI Channel.",
+                "- Connect Back Data Out+ and Back Data Out- of N4915A-014 ISI Channel to Rx+ and Rx- of Compliance Base Board Gen.3.",
+                "- Plug the Compliance Load Board Gen.3 into the Compliance Base Board Gen.3.",
+                "- Connect Tx+ and Tx- of Compliance Load Board Gen.3 to Ch1 and Ch3 of the DSAZ634A Oscilloscope. Use a 1m long phase matched Huber+Suhner SF104 cable pair (or equivalent).",
+                "- Terminate all connectors as indicated.",
+            }, Lines(setup));
+            Assert.Equal("", setup.ImageName);
+        }
+
+        [Fact]
+        public void DirectCalibrationWiresGeneratorToScopeProbe()
+        {
+            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8040A;Version=Gen3;DiagramType=Calibration;DsoMode=Differential_1;BoardSetup=Asic_DUT_Cal_No_Replica;PCIe3IsiTrace=M8041A_0G5;" + Channels);
+            Assert.Equal(new[] { "Out -> Ch1 Probe+ Blue", "Out -> Ch1 Probe- Blue" }, Wires(setup.DrawingObjects));
+            Assert.Contains("- Connect the N9398F/G blocking capacitors to Ch1 Probe+ and Ch1 Probe- of the DSAZ634A Oscilloscope. Use the same Huber + Suhner PCI SF102E/11SK/11PC24/914mm or M8046A - 802 cable pair (or equivalent) that will be connected to the Rx lanes in the Rx tests.", Lines(setup));
+        }
+
+        [Fact]
+        public void RxEndPointTestWiresClockTraceBoardAndPower()
+        {
+            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8040A;Version=Gen4;DiagramType=RxTest;BoardSetup=CBB_DUT;ClockMode=TrigRef;PCIe4IsiTrace=HwTrace;PCIe45HwIsiTraceNumber=3;PCIeProductType=GenericEndPoint;" + Channels);
+            Assert.Equal(new[]
+            {
+                "Clk Out -> M8046A Clk In Orange", "Link Out -> M8046A Link In Orange",
+                "Tx+ -> Rx+ Black", "Tx- -> Rx- Black",
+                "Out -> Ref Clk+ Orange", "Out -> Ref Clk- Orange", "Out -> Rx+ Blue", "Out -> Rx- Blue",
+                "Tx+ -> M1.DataIn1+ Black", "Tx- -> M1.DataIn1- Black", "Power Out -> Power Black",
+            }, Wires(setup.DrawingObjects));
+            string[] lines = Lines(setup);
+            Assert.Equal("- Mount -6dB Attenuators to TRIG OUT and TRIG OUT BAR of the M8040A", lines[0]);
+            Assert.Equal(new[]
+            {
+                "- Connect the N9398F/G blocking capacitors to Rx+ and Rx- of Var. ISI Pair No. 3.",
+                "- Plug the AddIn Card DUT Gen.4 into the Compliance Base Board Gen.4.",
+                "- Connect Tx+ and Tx- of Var. ISI Pair No. 3 to Rx+ and Rx- of test fixture.",
+                "- Connect Tx+ and Tx- of test fixture to M8040A Data Inputs.",
+                "- Terminate all connectors as indicated.",
+            }, lines.Skip(7));
+        }
+
+        [Fact]
+        public void RxRootComplexTestWithExternalClockWiresClockToTheDividersAndKeepsTheGeneratorText()
+        {
+            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;Version=Gen3;DiagramType=RxTest;BoardSetup=CLB_DUT;PCIe3IsiTrace=M8041A_0G5;UseExtRefClkSource=true;PCIeProductType=GenericRootComplex;" + Channels);
+            List<string> wires = Wires(setup.DrawingObjects);
+            Assert.Equal(new[] { "Clk Out+ -> Left Black", "Clk Out- -> Left Black", "Bottom -> Ref Clk In Black", "Ref Clk+ -> Right Black", "Ref Clk- -> Right Black" }, wires.Take(5));
+            Assert.Equal("Power Out -> Power Black", wires.Last());
+            Assert.Equal(new[]
+            {
+                "- Connect the reference clock input ports of test fixture to the Clock Input of External Clock Source.",
+                "- Connect CLK OUT and CLK OUT BAR of the External Clock Source to the Power Dividers.",
+                "- Use channel M1.DataOut1 of the M8020A as data output and M1.DataIn1 as data input.",
+                "- Mount the N9398C blocking capacitors to DATA OUT and DATA OUT BAR of M8020A.",
+                "- Connect Positive Output of the Power Dividers to M8020A REF CLK IN",
+                "- Connect the N9398C blocking capacitors to Rx+ and Rx- of test fixture.",
+                "- Plug the Compliance Load Board Gen.3 into the System DUT Gen 3.",
+                "- Connect Tx+ and Tx- of test fixture to M8020A Data Inputs.",
+                "- Terminate all connectors as indicated.",
+            }, Lines(setup));
+        }
+
+        [Fact]
+        public void ConfigurationStringGivesBackTheSameSettings()
+        {
+            var config = PCIeConnectionConfiguration.FromString(Config("DataGeneratorType=JBERT_M8040A;Version=Gen4;BoardSetup=CBB_DUT;PCIe45HwIsiTraceNumber=3;RedriverIdentifier=M3;" + Channels));
+            config.EnabledLanes[2] = true;
+            PCIeConnectionConfiguration back = PCIeConnectionConfiguration.FromString(config.ToString());
+            Assert.Equal(config.ToString(), back.ToString());
+            Assert.Equal(PCIeConnections_VersionE.Gen4, back.Version);
+            Assert.Equal(3, back.PCIe45HwIsiTraceNumber);
+            Assert.True(back.EnabledLanes[2] && back.UseRedriver);
+        }
+
+        [Fact]
+        public void UnsupportedDiagramsAndGeneratorsAreRefused()
+        {
+            Assert.Throws<NotSupportedException>(() => SetupGroupFactory.Get(new PCIeConnectionConfiguration { DiagramType = ConnectionDiagramTypeE.TxTest }));
+            // The obsolete generator types do not even read back, so the default settings (JBERT_B) are drawn.
+            var e = Assert.Throws<NotImplementedException>(() => Setup("DataGeneratorType=JBERT_B;Version=Gen3;DiagramType=RxTest;BoardSetup=CBB_DUT;" + Channels));
+            Assert.Equal("JBERT_B", e.Message);
+        }
+    }
+}
