@@ -103,9 +103,9 @@ namespace TelbeRen.ValiFrame.Tests
         [Fact]
         public void RxRootComplexTestWithExternalClockWiresClockToTheDividersAndKeepsTheGeneratorText()
         {
-            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;Version=Gen3;DiagramType=RxTest;BoardSetup=CLB_DUT;PCIe3IsiTrace=M8041A_0G5;UseExtRefClkSource=true;PCIeProductType=GenericRootComplex;" + Channels);
+            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;Version=Gen3;DiagramType=RxTest;BoardSetup=CLB_DUT;PCIe3IsiTrace=M8041A_0G5;UseExtRefClkSource=true;UsePowerSwitch=true;PowerSwitchChannel=2;PCIeProductType=GenericRootComplex;" + Channels);
             List<string> wires = Wires(setup.DrawingObjects);
-            Assert.Equal(new[] { "Clk Out+ -> Left Black", "Clk Out- -> Left Black", "Bottom -> Ref Clk In Black", "Ref Clk+ -> Right Black", "Ref Clk- -> Right Black" }, wires.Take(5));
+            Assert.Equal(new[] { "Clk Out+ -> In Black", "Clk Out- -> In Black", "Port 4 -> Ref Clk In Black", "Power In -> Power Out 2 Black", "Ref Clk+ -> Out Black", "Ref Clk- -> Out Black" }, wires.Take(6));
             Assert.Equal("Power Out -> Power Black", wires.Last());
             Assert.Equal(new[]
             {
@@ -117,8 +117,74 @@ namespace TelbeRen.ValiFrame.Tests
                 "- Connect the N9398C blocking capacitors to Rx+ and Rx- of test fixture.",
                 "- Plug the Compliance Load Board Gen.3 into the System DUT Gen 3.",
                 "- Connect Tx+ and Tx- of test fixture to M8020A Data Inputs.",
+                "- Connect Channel 2 of the Power Switch to the Power Supply",
                 "- Terminate all connectors as indicated.",
             }, Lines(setup));
+        }
+
+        [Fact]
+        public void LinkEqualizationTxTestWiresBothDividersToDutScopeAndGenerator()
+        {
+            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;Version=Gen3;DiagramType=LinkEqTxTest;DsoMode=Direct_1AndDirect_2;BoardSetup=CBB_DUT;PCIe3IsiTrace=M8041A_0G5;IsEqTxTest=true;PCIeProductType=GenericEndPoint;" + Channels);
+            Assert.Equal(new[]
+            {
+                "Out -> In Black", "Out -> In Black", "Tx+ -> Port 4 Black", "Tx- -> Port 4 Black",
+                "Secondary Out -> Ch1 Black", "Secondary Out -> Ch3 Black", "Secondary Out -> Ch2 Black", "Secondary Out -> Ch4 Black",
+                "Out -> M1.DataIn1+ Black", "Out -> M1.DataIn1- Black", "Out -> Rx+ Black", "Out -> Rx- Black", "Power Out -> Power Black",
+                "Out -> Ref Clk+ Orange", "Out -> Ref Clk- Orange", "Ctrl A Out -> Aux Trig In Orange",
+            }, Wires(setup.DrawingObjects));
+            Assert.Equal(new[]
+            {
+                "- Connect the N9398C blocking capacitors to the inputs of the Rx 11636B Power Dividers.",
+                "- Connect Tx+ and Tx- of test fixture to the inputs of the Tx 11636B or M8045A-803 Power Dividers.",
+                "- Connect the secondary outputs of the Rx 11636B Power Dividers to Ch1 and Ch3 of the DSAZ634A Oscilloscope.",
+                "- Connect the secondary outputs of the Tx 11636B or M8045A-803 Power Dividers to Ch2 and Ch4 of the DSAZ634A Oscilloscope.",
+                "- Connect the outputs of the Tx 11636B or M8045A-803 Power Dividers to M8020A Data Inputs.",
+                "- Mount -3dB Attenuators to the outputs of the Rx 11636B Power Dividers.",
+                "- Mount Blocking Capacitors to the -3dB Attenuators",
+                "- Connect the Blocking Capacitors to Rx+ and Rx- of test fixture.",
+            }, Lines(setup).Skip(3).Take(8));
+            Assert.Equal(@"\b - Connect the M8020A Ctrl A Output to the Aux Trig In of the DSAZ634A Oscilloscope.\b0", Lines(setup)[14]);
+        }
+
+        static string Lanes(int enabled)
+        {
+            return "EnabledLanes=" + string.Concat(Enumerable.Range(0, 16).Select(i => "<boolean>" + (i < enabled ? "true" : "false") + "</boolean>")) + ";";
+        }
+
+        const string Switch = "IsSwitchConnection=true;BoardSetup=CBB_CLB;CalibrationBoardType=AddInCard;RxSwitchModel=BIT_2100B;";
+
+        [Fact]
+        public void SwitchMatrixWiresOnePairPerEnabledLane()
+        {
+            VFConnectionSetup setup = Setup(Switch + "RxSwitchModuleType=SP4T;TxSwitchModuleType=SP4T;" + Lanes(4));
+            List<string> wires = Wires(setup.DrawingObjects);
+            Assert.Equal(20, wires.Count);
+            Assert.Equal(new[] { "o1 -> Rxp0 Black", "o1 -> Rxn0 Black", "o2 -> Rxp1 Black" }, wires.Take(3));
+            Assert.Equal(new[] { "Datap -> i1 Black", "Datan -> i1 Black", "Txp0 -> o1 Black" }, wires.Skip(8).Take(3));
+            Assert.Equal(new[] { "i1 -> Datap Black", "i1 -> Datan Black" }, wires.Skip(18));
+            string[] lines = Lines(setup);
+            Assert.Equal(10, lines.Length);
+            Assert.Equal("- Connect Connector 4 of Rx Switch Modules to Channel 3 of CBB Rx.", lines[3]);
+            Assert.Equal("- Connect Rx IN to Input of Rx Switch Modules", lines[4]);
+            Assert.Equal("- Connect Channel 0 of CLB Tx to Connector 1 of Tx Switch Modules.", lines[5]);
+            Assert.Equal("- Connect Output of Tx Switch Modules to TX OUT", lines[9]);
+        }
+
+        [Fact]
+        public void AsicCalibrationSwitchWiresOutputOneToTheScope()
+        {
+            VFConnectionSetup setup = Setup("IsSwitchConnection=true;BoardSetup=Asic_DUT_Cal;RxSwitchModel=BIT_2100A;RxSwitchModuleType=SP6T;TxSwitchModuleType=SP8T;");
+            Assert.Equal(new[] { "Datap -> i1 Black", "Datan -> i1 Black", "o1 -> Datap Black", "o1 -> Datan Black" }, Wires(setup.DrawingObjects));
+            Assert.Equal(new[] { "- Connect RX IN to Input of Rx Switch Modules.", "- Connect Channel 1 of Rx Switch Modules to Scope." }, Lines(setup));
+        }
+
+        [Fact]
+        public void SwitchSetupsNeedModuleTypesAndEnoughOutputs()
+        {
+            Assert.Throws<NotSupportedException>(() => Setup(Switch + Lanes(1)));
+            var e = Assert.Throws<ArgumentException>(() => Setup(Switch + "RxSwitchModuleType=SP4T;TxSwitchModuleType=SP4T;" + Lanes(5)));
+            Assert.Contains("'o5'", e.Message);
         }
 
         [Fact]

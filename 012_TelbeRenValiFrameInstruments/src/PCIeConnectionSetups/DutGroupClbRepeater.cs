@@ -71,7 +71,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
         public override string Description => "test fixture";
 
-        public override string OptionalDataOuputsDescription => "Optional Tx+ and Tx- of" + m_Repeater.Description;
+        public override string OptionalDataOuputsDescription => "Optional Tx+ and Tx- of " + m_Repeater.Description;
 
         /// <summary>
         /// Coordinates are relative to the group; the connections are added after placement so they

@@ -10,6 +10,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
     {
         private readonly PCPowerSupply m_PCPowerSupply;
         private readonly PowerSwitch m_PowerSwitch;
+        private readonly int m_Channel;
 
         /// <summary>
         /// The supply is scaled to 192 wide and the switch to 240 wide before placement, so the
@@ -20,6 +21,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             m_PCPowerSupply = new PCPowerSupply(root);
             m_PCPowerSupply.ScaleToWidth(192);
             m_PowerSwitch = new PowerSwitch(channel, root);
+            m_Channel = channel;
             m_PowerSwitch.ScaleToWidth(240);
         }
 
@@ -41,7 +43,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         public override void AddConnections()
         {
             m_DescriptionBuilder.AppendLineNeutral(
-                "- Connect Channel " + m_PowerSwitch.PowerOutput + " of the Power Switch to the Power Supply");
+                "- Connect Channel " + m_Channel + " of the Power Switch to the Power Supply");
             // The wire runs from the supply input back to the selected switch channel output, with
             // a horizontal edge point.
             var connection = new VFConnection(m_PCPowerSupply, m_PCPowerSupply.PowerInput, m_PowerSwitch,

@@ -241,6 +241,7 @@ namespace TelbeRen.ValiFrame.Base.Drawing
         private readonly List<VFConnectionPoint> m_Points = new List<VFConnectionPoint>();
         private readonly Dictionary<string, VFConnectionPoint> m_PointsByName = new Dictionary<string, VFConnectionPoint>();
         private readonly SizeF? m_FileSize;
+        private readonly bool m_HasFixedPoints;
         private readonly int[] m_PointsOnSide = new int[4];
 
         public VFDrawingInstrument()
@@ -253,6 +254,14 @@ namespace TelbeRen.ValiFrame.Base.Drawing
             File = Path.Combine(root ?? "", file.Replace('\\', '/').Replace('/', Path.DirectorySeparatorChar));
             m_Name = Path.GetFileNameWithoutExtension(File);
             m_FileSize = DefaultSize(file);
+            Match module = Regex.Match(file, @"SP(\d)T\w*Module", RegexOptions.IgnoreCase);
+            if (module.Success)
+            {
+                GetPointFromName("i1");
+                for (int i = 1; i <= int.Parse(module.Groups[1].Value); i++)
+                    GetPointFromName("o" + i);
+                m_HasFixedPoints = true;
+            }
         }
 
         /// <summary>The drawing file the instrument stands for (never read: its format is the framework's).</summary>
@@ -288,13 +297,16 @@ namespace TelbeRen.ValiFrame.Base.Drawing
         /// <summary>
         /// The point of that name; a point not yet known is put on the outline, on the side its name
         /// suggests (inputs left, outputs right, clocks and triggers on top, power and switch outputs
-        /// below), next to the points already on that side.
+        /// below), next to the points already on that side. A switch module has just its input i1
+        /// and its outputs o1 to oN.
         /// </summary>
         public VFConnectionPoint GetPointFromName(string name)
         {
             VFConnectionPoint point;
             if (m_PointsByName.TryGetValue(name, out point))
                 return point;
+            if (m_HasFixedPoints)
+                throw new ArgumentException("No connection point '" + name + "' in " + File);
             SizeF size = m_FileSize ?? (OwnContent ?? RectangleF.Empty).Size;
             int side = SideOf(name);
             int slots = side % 2 == 1 ? 17 : 7;
@@ -328,9 +340,9 @@ namespace TelbeRen.ValiFrame.Base.Drawing
         {
             string f = file.ToLowerInvariant();
             if (f.StartsWith("boards")) return new SizeF(300, 200);
-            if (f.Contains("module_slot")) return new SizeF(80, 240);
-            if (f.Contains("switchframe")) return new SizeF(360, 280);
-            if (f.Contains("pcieswitchboard")) return new SizeF(80, 120);
+            if (f.Contains("module_slot")) return new SizeF(120, 240);
+            if (f.Contains("switchframe")) return new SizeF(520, 280);
+            if (f.Contains("pcieswitchboard")) return new SizeF(120, 100);
             if (f.Contains("pcieswitch")) return new SizeF(120, 60);
             if (f.Contains("switch.vfi")) return new SizeF(160, 200);
             if (f.Contains("m8045a-803") || f.Contains("11636b") || f.Contains("biastee")) return new SizeF(60, 60);

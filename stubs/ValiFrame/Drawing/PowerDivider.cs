@@ -1,7 +1,7 @@
 // Stand-in for the framework's power divider pair (TelbeRen.ValiFrame.Base.Drawing): two dividers,
-// one per leg, each with a connector on every side. The input is on the left, the output on the
-// right, the secondary output on top (the bottom is the fourth port); turning and mirroring moves
-// these ports to other sides and gives each side's connectors its side's angle again.
+// one per leg, each with a port on every side. The input is on the left, the output on the right,
+// the secondary output on top (the bottom is the fourth port); turning and mirroring moves the
+// ports (the same point objects) to other sides and gives them their new side's angle.
 using System.Drawing;
 
 namespace TelbeRen.ValiFrame.Base.Drawing
@@ -35,7 +35,7 @@ namespace TelbeRen.ValiFrame.Base.Drawing
 
     public class PowerDividerGroup : Group, ISmaDataReceiver
     {
-        private static readonly string[] s_SideNames = { "Left", "Top", "Right", "Bottom" };
+        private static readonly string[] s_PortNames = { "In", "Secondary Out", "Out", "Port 4" };
         private static readonly float[] s_SideAngles = { 180, -90, 0, 90 };
         private VFDrawingInstrument m_Positive;
         private VFDrawingInstrument m_Negative;
@@ -57,11 +57,21 @@ namespace TelbeRen.ValiFrame.Base.Drawing
         private static VFDrawingInstrument MakeDivider(string root, string file)
         {
             var divider = new VFDrawingInstrument(file, root);
+            for (int port = 0; port < 4; port++)
+            {
+                divider.AddConnectionPoint(new VFConnectionPoint(0, 0, s_PortNames[port]));
+                PutOnSide(divider, port, port);
+            }
+            return divider;
+        }
+
+        private static void PutOnSide(VFDrawingInstrument divider, int port, int side)
+        {
             SizeF size = divider.Size;
             float[] x = { 0, size.Width / 2, size.Width, size.Width / 2 }, y = { size.Height / 2, 0, size.Height / 2, size.Height };
-            for (int side = 0; side < 4; side++)
-                divider.AddConnectionPoint(new VFConnectionPoint(x[side], y[side], s_SideNames[side]) { PreferredAngle = s_SideAngles[side] });
-            return divider;
+            VFConnectionPoint point = divider.GetPointFromName(s_PortNames[port]);
+            point.m_Location = new PointF(x[side], y[side]);
+            point.PreferredAngle = s_SideAngles[side];
         }
 
         public static PowerDividerGroup Make(string root, string description)
@@ -96,10 +106,9 @@ namespace TelbeRen.ValiFrame.Base.Drawing
                 if (actions.Mirror == VFMirrorAction.MIRROR_VERTICAL && side % 2 == 1 || actions.Mirror == VFMirrorAction.MirrorBoth)
                     side = (side + 2) % 4;
                 m_SideOfPort[port] = side;
+                PutOnSide(m_Positive, port, side);
+                PutOnSide(m_Negative, port, side);
             }
-            foreach (VFDrawingInstrument divider in new[] { m_Positive, m_Negative })
-                for (int side = 0; side < 4; side++)
-                    divider.GetPointFromName(s_SideNames[side]).PreferredAngle = s_SideAngles[side];
         }
 
         /// <summary>Exchanges the legs: every pair's positive connector becomes the negative one.</summary>
@@ -110,9 +119,14 @@ namespace TelbeRen.ValiFrame.Base.Drawing
             m_Negative = positive;
         }
 
+        private SmaDifferentialPair Port(int port)
+        {
+            return new SmaDifferentialPair(m_Positive.GetPointFromName(s_PortNames[port]), m_Negative.GetPointFromName(s_PortNames[port]));
+        }
+
         private SmaDifferentialPair Side(int side)
         {
-            return new SmaDifferentialPair(m_Positive.GetPointFromName(s_SideNames[side]), m_Negative.GetPointFromName(s_SideNames[side]));
+            return Port(System.Array.IndexOf(m_SideOfPort, side));
         }
 
         public SmaDifferentialPair LeftConnectors { get { return Side(0); } }
@@ -120,9 +134,9 @@ namespace TelbeRen.ValiFrame.Base.Drawing
         public SmaDifferentialPair RightConnectors { get { return Side(2); } }
         public SmaDifferentialPair BottomConnectors { get { return Side(3); } }
 
-        public SmaDifferentialPair DataInputs { get { return Side(m_SideOfPort[0]); } }
-        public SmaDifferentialPair SecondaryDataOutputs { get { return Side(m_SideOfPort[1]); } }
-        public SmaDifferentialPair DataOutputs { get { return Side(m_SideOfPort[2]); } }
+        public SmaDifferentialPair DataInputs { get { return Port(0); } }
+        public SmaDifferentialPair SecondaryDataOutputs { get { return Port(1); } }
+        public SmaDifferentialPair DataOutputs { get { return Port(2); } }
 
         public string Description { get { return (m_Description + " Power Dividers").TrimStart(); } }
         public string DataInputsDescription { get { return "the inputs of the " + Description; } }
