@@ -70,6 +70,19 @@ namespace TelbeRen.ValiFrame.Tests
         }
 
         [Fact]
+        public void CalibrationThroughChainedM8048ATracesDescribesTheJumper()
+        {
+            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;Version=Gen3;DiagramType=Calibration;DsoMode=Direct_1;ChannelMode=Long_Channel;BoardSetup=CBB_CLB;PCIe3IsiTrace=M8048A_002;" + Channels);
+            Assert.Equal(new[] { "14.4'' Back D+ -> 16.1'' Back D+ Black", "14.4'' Back D- -> 16.1'' Back D- Black", "16.1'' D+ -> Rx+ Blue" }, Wires(setup.DrawingObjects).Skip(2).Take(3));
+            Assert.Equal(new[]
+            {
+                "- Connect the N9398C blocking capacitors to 14.4'' D+ and 14.4'' D- of M8048A ISI Channels.",
+                "- Connect 14.4'' Back D+ and 14.4'' Back D- to 16.1'' Back D+ and 16.1'' Back D- of M8048A ISI Channels",
+                "- Connect 16.1'' D+ and 16.1'' D- of M8048A ISI Channels to Rx+ and Rx- of Compliance Base Board Gen.3.",
+            }, Lines(setup).Skip(2).Take(3));
+        }
+
+        [Fact]
         public void DirectCalibrationWiresGeneratorToScopeProbe()
         {
             VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8040A;Version=Gen3;DiagramType=Calibration;DsoMode=Differential_1;BoardSetup=Asic_DUT_Cal_No_Replica;PCIe3IsiTrace=M8041A_0G5;" + Channels);

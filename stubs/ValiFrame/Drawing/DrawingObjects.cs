@@ -117,8 +117,6 @@ namespace TelbeRen.ValiFrame.Base.Drawing
         {
         }
 
-        public int Count { get { return m_Objects.Count; } }
-
         public void Add(VFDrawingObject drawingObject)
         {
             if (drawingObject == null)
