@@ -17,6 +17,8 @@ static class Program
     {
         if (args.Length > 0 && args[0] == "viewer")
             return ViewerMode.Run(args.Skip(1).ToArray());
+        if (args.Length > 0 && args[0] == "connections")
+            return Connections.Run(args.Skip(1).ToArray());
         List<string> rest = args.ToList();
         bool offline = rest.Remove("--offline");
         if (rest.Count < 2)
