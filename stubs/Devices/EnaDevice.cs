@@ -17,7 +17,7 @@ using System.Threading;
 
 namespace TelbeRen.ValiFrame.Devices
 {
-    public class EnaDevice : IDisposable
+    public class EnaDevice : TcpDevice
     {
         // Header (short form, # for a numeric suffix), kind of value, default. Kinds: n number,
         // b ON/OFF, w word, s quoted string, f quoted name of a stored file, l list of numbers,
@@ -68,16 +68,10 @@ MMEM:STOR:CKIT# s|MMEM:LOAD:CKIT# f|MMEM:STOR:IMAG s|MMEM:CAT q|MMEM:MDIR s|MMEM
         public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
         public readonly HashSet<string> Directories = new HashSet<string> { "D:" };
         private readonly Queue<string> m_errors = new Queue<string>();
-        private readonly TcpListener m_listener;
 
-        public EnaDevice(int port)
+        public EnaDevice(int port) : base(port)
         {
-            m_listener = new TcpListener(IPAddress.Loopback, port);
-            m_listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
         }
-
-        public int Port { get { return ((IPEndPoint)m_listener.LocalEndpoint).Port; } }
 
         /// <summary>devices ena [PORT]: default 5025.</summary>
         public static void Run(string[] args)
@@ -86,26 +80,8 @@ MMEM:STOR:CKIT# s|MMEM:LOAD:CKIT# f|MMEM:STOR:IMAG s|MMEM:CAT q|MMEM:MDIR s|MMEM
             Console.WriteLine("ENA on TCPIP0::127.0.0.1::" + device.Port + "::SOCKET");
         }
 
-        public void Dispose()
-        {
-            m_listener.Stop();
-        }
 
-        private void Serve()
-        {
-            try
-            {
-                while (true)
-                {
-                    TcpClient client = m_listener.AcceptTcpClient();
-                    new Thread(() => Session(client)) { IsBackground = true }.Start();
-                }
-            }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
-        }
-
-        private void Session(TcpClient client)
+        protected override void Session(TcpClient client)
         {
             using (client)
             using (NetworkStream network = client.GetStream())

@@ -11,27 +11,16 @@ using System.Threading;
 
 namespace TelbeRen.ValiFrame.Devices
 {
-    public abstract class HttpSwitchDevice : IDisposable
+    public abstract class HttpSwitchDevice : TcpDevice
     {
         public readonly bool[] Outlets;
-        private readonly TcpListener m_listener;
         private readonly string m_user, m_password;
 
-        protected HttpSwitchDevice(int outlets, int port, string user, string password)
+        protected HttpSwitchDevice(int outlets, int port, string user, string password) : base(port)
         {
             Outlets = new bool[outlets];
             m_user = user;
             m_password = password;
-            m_listener = new TcpListener(IPAddress.Loopback, port);
-            m_listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public int Port { get { return ((IPEndPoint)m_listener.LocalEndpoint).Port; } }
-
-        public void Dispose()
-        {
-            m_listener.Stop();
         }
 
         /// <summary>The reply body to an authorised GET of <paramref name="path"/>; null when there is no such page.</summary>
@@ -42,22 +31,9 @@ namespace TelbeRen.ValiFrame.Devices
             return user == m_user && password == m_password;
         }
 
-        private void Serve()
-        {
-            try
-            {
-                while (true)
-                {
-                    TcpClient client = m_listener.AcceptTcpClient();
-                    new Thread(() => Exchange(client)) { IsBackground = true }.Start();
-                }
-            }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
-        }
 
         /// <summary>One request, one reply, then the connection closes.</summary>
-        private void Exchange(TcpClient client)
+        protected override void Session(TcpClient client)
         {
             using (client)
             using (NetworkStream stream = client.GetStream())

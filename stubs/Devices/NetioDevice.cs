@@ -7,19 +7,15 @@ using System.Threading;
 
 namespace TelbeRen.ValiFrame.Devices
 {
-    public class NetioDevice : IDisposable
+    public class NetioDevice : TcpDevice
     {
         public readonly bool[] Outlets = new bool[4];
-        private readonly TcpListener m_listener;
         private readonly string m_user, m_password;
 
-        public NetioDevice(int port, string user, string password)
+        public NetioDevice(int port, string user, string password) : base(port)
         {
             m_user = user;
             m_password = password;
-            m_listener = new TcpListener(IPAddress.Loopback, port);
-            m_listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
         }
 
         /// <summary>devices netio [PORT [USER PASSWORD]]: defaults 1234 admin secret.</summary>
@@ -30,26 +26,8 @@ namespace TelbeRen.ValiFrame.Devices
             Console.WriteLine("NETIO on 127.0.0.1:" + port);
         }
 
-        public void Dispose()
-        {
-            m_listener.Stop();
-        }
 
-        private void Serve()
-        {
-            try
-            {
-                while (true)
-                {
-                    TcpClient client = m_listener.AcceptTcpClient();
-                    new Thread(() => Session(client)) { IsBackground = true }.Start();
-                }
-            }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
-        }
-
-        private void Session(TcpClient client)
+        protected override void Session(TcpClient client)
         {
             using (client)
             using (NetworkStream stream = client.GetStream())
