@@ -26,13 +26,9 @@ static class Program
             Console.Error.WriteLine(Usage);
             return 2;
         }
-        VFComponent creator;
-        if (!new VFComponentLoader().Load(rest[0], out creator))
-        {
-            Console.Error.WriteLine("No plug-in in " + rest[0]);
+        IVFComponentClass instance = CreatePlugin(rest[0]);
+        if (instance == null)
             return 2;
-        }
-        IVFComponentClass instance = creator.CreateInstance();
         IVFInstrument instrument = instance as IVFInstrument;
         try
         {
@@ -57,6 +53,16 @@ static class Program
             Console.Error.WriteLine("Error: " + e.GetType().Name + ": " + e.Message);
             return 1;
         }
+    }
+
+    /// <summary>Loads the plug-in through its VFInstanceCreator, as the framework does; null (and said) when there is none.</summary>
+    public static IVFComponentClass CreatePlugin(string file)
+    {
+        VFComponent creator;
+        if (new VFComponentLoader().Load(file, out creator))
+            return creator.CreateInstance();
+        Console.Error.WriteLine("No plug-in in " + file);
+        return null;
     }
 
     static IEnumerable<List<string>> SplitCalls(IEnumerable<string> words)

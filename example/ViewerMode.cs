@@ -24,15 +24,12 @@ static class ViewerMode
             Console.Error.WriteLine(Usage);
             return 2;
         }
-        VFComponent creator;
-        if (!new VFComponentLoader().Load(args[0], out creator))
-        {
-            Console.Error.WriteLine("No plug-in in " + args[0]);
+        IVFComponentClass instance = Program.CreatePlugin(args[0]);
+        if (instance == null)
             return 2;
-        }
         try
         {
-            IVFGraphTableViewerFactory factory = (IVFGraphTableViewerFactory)creator.CreateInstance();
+            IVFGraphTableViewerFactory factory = (IVFGraphTableViewerFactory)instance;
             IVFGraphTableViewer viewer = factory.CreateViewer();
             List<string[][]> rows = new List<string[][]>();
             List<VFTableData> tables = new List<VFTableData>();

@@ -9,11 +9,9 @@ using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 
 namespace TelbeRen.ValiFrame.Devices
 {
@@ -79,7 +77,6 @@ MMEM:STOR:CKIT# s|MMEM:LOAD:CKIT# f|MMEM:STOR:IMAG s|MMEM:CAT q|MMEM:MDIR s|MMEM
             EnaDevice device = new EnaDevice(args.Length > 0 ? int.Parse(args[0]) : 5025);
             Console.WriteLine("ENA on TCPIP0::127.0.0.1::" + device.Port + "::SOCKET");
         }
-
 
         protected override void Session(TcpClient client)
         {

@@ -4,10 +4,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace TelbeRen.ValiFrame.Devices
 {
@@ -30,7 +28,6 @@ namespace TelbeRen.ValiFrame.Devices
         {
             return user == m_user && password == m_password;
         }
-
 
         /// <summary>One request, one reply, then the connection closes.</summary>
         protected override void Session(TcpClient client)

@@ -1,9 +1,7 @@
 // Stand-in for a NETIO 230B power switch: its KShell dialogue on a TCP port, four outlets.
 using System;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace TelbeRen.ValiFrame.Devices
 {
@@ -25,7 +23,6 @@ namespace TelbeRen.ValiFrame.Devices
             new NetioDevice(port, args.Length > 2 ? args[1] : "admin", args.Length > 2 ? args[2] : "secret");
             Console.WriteLine("NETIO on 127.0.0.1:" + port);
         }
-
 
         protected override void Session(TcpClient client)
         {
