@@ -53,11 +53,11 @@ namespace TelbeRen.ValiFrame.Tests
             aux.SetTrainingPattern(DPAuxTrainingPatternE.Training_Pattern_2_Symbol_Lock, false);
             Assert.Equal(0x02, reader.Dpcd[0x102]);
             aux.SetTrainingPattern(DPAuxTrainingPatternE.Training_Pattern_1_Frequency_Lock, true);
-            Assert.Equal(0x11, reader.Dpcd[0x102]);
+            Assert.Equal(0x21, reader.Dpcd[0x102]);
             aux.SetLinkQualityPattern(DPAuxLinkQualityPatternE.Symbol_Error_Rate_Pattern, false);
             Assert.Equal(0x08, reader.Dpcd[0x102]);
             aux.SetLinkQualityPattern(DPAuxLinkQualityPatternE.PRBS7, true);
-            Assert.Equal(0x0C, reader.Dpcd[0x102]);
+            Assert.Equal(0x2C, reader.Dpcd[0x102]);
             aux.SetLinkQualityPattern12(DPAuxLinkQualityPattern12E.PRBS31);
             aux.SetLinkQualityPattern12(DPAuxLinkQualityPattern12E.PRBS7, 2);
             Assert.Equal(new byte[] { 0x38, 0x38, 0x03, 0x38 }, new[] { reader.Dpcd[0x10B], reader.Dpcd[0x10C], reader.Dpcd[0x10D], reader.Dpcd[0x10E] });
@@ -97,7 +97,7 @@ namespace TelbeRen.ValiFrame.Tests
             Assert.Equal(0, aux.ReadErrorCounter(1));
             reader.Dpcd[0x212] = 9;
             reader.Dpcd[0x214] = 5;
-            reader.Dpcd[0x215] = 1;
+            reader.Dpcd[0x215] = 0x81;
             Assert.Equal(261, aux.ReadErrorCounter(2));
             aux.ResetErrorCounter(2);
             Assert.Equal(new byte[2], new[] { reader.Dpcd[0x214], reader.Dpcd[0x215] });

@@ -214,7 +214,8 @@ namespace TelbeRen.ValiFrame.Tests
                 Assert.Equal(400, trace.Width);
             Assert.NotNull(vna.GetChannelImage(1, "chan"));
             Assert.Equal(":DISP:MAX OFF", ena.Received[ena.Received.Count - 2]);
-            vna.TransferImageToPC(1, @"D:\", pc, "screen.png");
+            using (Image shot = vna.TransferImageToPC(1, @"D:\", pc, "screen.png"))
+                Assert.Equal(300, shot.Height);
             using (Image saved = Image.FromFile(pc + "screen.png"))
                 Assert.Equal(300, saved.Height);
             Assert.DoesNotContain(@"D:\SCREEN.PNG", ena.Files.Keys);

@@ -72,7 +72,7 @@ namespace TelbeRen.ValiFrame.Tests
         [Fact]
         public void CalibrationThroughChainedM8048ATracesDescribesTheJumper()
         {
-            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;Version=Gen3;DiagramType=Calibration;DsoMode=Direct_1;ChannelMode=Long_Channel;BoardSetup=CBB_CLB;PCIe3IsiTrace=M8048A_002;" + Channels);
+            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;Version=Gen3;DiagramType=Calibration;DsoMode=Direct_1;ChannelMode=Long_Channel;BoardSetup=CBB_CLB;PCIe3IsiTrace=M8048A_002;M8048AIsiChannel=Ch2_9inch;" + Channels);
             Assert.Equal(new[] { "14.4'' Back D+ -> 16.1'' Back D+ Black", "14.4'' Back D- -> 16.1'' Back D- Black", "16.1'' D+ -> Rx+ Blue" }, Wires(setup.DrawingObjects).Skip(2).Take(3));
             Assert.Equal(new[]
             {
@@ -138,10 +138,10 @@ namespace TelbeRen.ValiFrame.Tests
         [Fact]
         public void LinkEqualizationTxTestWiresBothDividersToDutScopeAndGenerator()
         {
-            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;Version=Gen3;DiagramType=LinkEqTxTest;DsoMode=Direct_1AndDirect_2;BoardSetup=CBB_DUT;PCIe3IsiTrace=M8041A_0G5;IsEqTxTest=true;PCIeProductType=GenericEndPoint;" + Channels);
+            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;Version=Gen3;DiagramType=LinkEqTxTest;DsoMode=Direct_1AndDirect_2;BoardSetup=CBB_DUT;PCIe3IsiTrace=M8041A_0G5;IsEqTxTest=true;PCIeProductType=GenericEndPoint;UsePowerSwitch=true;PowerSwitchChannel=3;" + Channels);
             Assert.Equal(new[]
             {
-                "Out -> In Black", "Out -> In Black", "Tx+ -> Port 4 Black", "Tx- -> Port 4 Black",
+                "Power In -> Power Out 3 Black", "Out -> In Black", "Out -> In Black", "Tx+ -> Port 4 Black", "Tx- -> Port 4 Black",
                 "Secondary Out -> Ch1 Black", "Secondary Out -> Ch3 Black", "Secondary Out -> Ch2 Black", "Secondary Out -> Ch4 Black",
                 "Out -> M1.DataIn1+ Black", "Out -> M1.DataIn1- Black", "Out -> Rx+ Black", "Out -> Rx- Black", "Power Out -> Power Black",
                 "Out -> Ref Clk+ Orange", "Out -> Ref Clk- Orange", "Ctrl A Out -> Aux Trig In Orange",
@@ -156,8 +156,9 @@ namespace TelbeRen.ValiFrame.Tests
                 "- Mount -3dB Attenuators to the outputs of the Rx 11636B Power Dividers.",
                 "- Mount Blocking Capacitors to the -3dB Attenuators",
                 "- Connect the Blocking Capacitors to Rx+ and Rx- of test fixture.",
-            }, Lines(setup).Skip(3).Take(8));
-            Assert.Equal(@"\b - Connect the M8020A Ctrl A Output to the Aux Trig In of the DSAZ634A Oscilloscope.\b0", Lines(setup)[14]);
+                "- Connect Channel 3 of the Power Switch to the Power Supply",
+            }, Lines(setup).Skip(3).Take(9));
+            Assert.Equal(@"\b - Connect the M8020A Ctrl A Output to the Aux Trig In of the DSAZ634A Oscilloscope.\b0", Lines(setup)[15]);
         }
 
         static string Lanes(int enabled)

@@ -1095,10 +1095,6 @@ namespace TelbeRen.ValiFrame.Instruments
             // a separator.
             img.Save(PCpath + name);
 
-            // The image is disposed here but still returned, so the caller receives a disposed
-            // Image.
-            img.Dispose();
-
             SendCommand(":DISP:SKEY:STAT ON");
             SendCommand(":DISP:MAX OFF");
             // The capture file is removed from the instrument once it has been copied to the PC.

@@ -220,9 +220,9 @@ namespace TelbeRen.ValiFrame.Instruments
             
             try
 			{
-				// The two bytes are read as a little-endian signed 16-bit value, so a value of
-				// 0x8000 or more comes out negative.
-				return BitConverter.ToInt16 (DpcdRead ( registerAddress, 2 ), 0);
+				// The two bytes are read little-endian; the top bit is the count-valid flag, not
+				// part of the count.
+				return BitConverter.ToUInt16 (DpcdRead ( registerAddress, 2 ), 0) & 0x7FFF;
 			}
 			catch ( Exception exc )
 			{
@@ -311,9 +311,9 @@ namespace TelbeRen.ValiFrame.Instruments
 
 				if ( scramblingDisabled )
 				{
-					// Bit 4 of TRAINING_PATTERN_SET disables scrambling. The pattern value is
-					// added in and must stay within the low bits so it cannot carry into bit 4.
-					registerContent[0] |= 0x10;
+					// Bit 5 of TRAINING_PATTERN_SET disables scrambling. The pattern value is
+					// added in and must stay within the low bits so it cannot carry into bit 5.
+					registerContent[0] |= DPAuxTRAINING_PATTERN_SET.SCRAMBLING_DISABLE.Mask();
 				}
 
 				byte[] bufferWrite = { (byte)((byte)pattern + registerContent[0]) };
@@ -341,9 +341,8 @@ namespace TelbeRen.ValiFrame.Instruments
 					registerContent[0] |= DPAuxTRAINING_PATTERN_SET.SCRAMBLING_DISABLE.Mask();
 				}
 
-				// Clears everything outside the link-quality field, including any scrambling bit
-				// set just above.
-				registerContent[0] &= DPAuxTRAINING_PATTERN_SET.LINK_QUAL_PATTERN_SET_mask;
+				// Clears the link-quality field and keeps the scrambling bit set just above.
+				registerContent[0] = (byte)(registerContent[0] & ~DPAuxTRAINING_PATTERN_SET.LINK_QUAL_PATTERN_SET_mask);
 
 				// The pattern is shifted into its field before the masked flags are added.
 				byte[] bufferWrite = { (byte)( ( (byte)pattern << DPAuxTRAINING_PATTERN_SET.LINK_QUAL_PATTERN_SET_offset ) + registerContent [ 0 ] ) };

@@ -21,18 +21,17 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         public M8048TraceGroup(PCIeConnectionConfiguration config)
             : base()
         {
-            // Box 001 is tested first, so a channel in the Ch1 to Ch4 range picks the first
-            // variant even when IsTraceBox002 would also hold through the channel mode. In that
-            // case the later M8048A2 casts throw an InvalidCastException.
-            if (IsTraceBox001(config))
-            {
-                m_TraceBox = new M8048A1(SetupCreator.RootFolder);
-                m_Description = ((M8048A1)m_TraceBox).Description;
-            }
-            else if (IsTraceBox002(config))
+            // Box 002 is tested first, because short and long channel mode need it whatever
+            // channel is configured.
+            if (IsTraceBox002(config))
             {
                 m_TraceBox = new M8048A2(SetupCreator.RootFolder);
                 m_Description = ((M8048A2)m_TraceBox).Description;
+            }
+            else if (IsTraceBox001(config))
+            {
+                m_TraceBox = new M8048A1(SetupCreator.RootFolder);
+                m_Description = ((M8048A1)m_TraceBox).Description;
             }
             else
             {

@@ -217,6 +217,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			DrawingObjects.AddObjects(GetConnectionFromPowerDividerTxToBert());
 			DrawingObjects.AddObjects(GetConnectionFromBlockingCapacitorToDut());
 			DrawingObjects.Add(GetPowerConnection());
+			m_DescriptionBuilder.Append(m_PowerSupplyGroup.ConnectionInstructions);
 			
 
 			// An end-point DUT takes its reference clock from the generator trigger outputs. Any
