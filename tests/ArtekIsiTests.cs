@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Devices;
 using TelbeRen.ValiFrame.Instruments;
@@ -81,6 +83,22 @@ namespace TelbeRen.ValiFrame.Tests
             Assert.Equal(isi.Name + ": '-222,\"Data out of range\"\n'", range.Message);
             Assert.Equal(0, m_device.Isi);
             isi.Disconnect();
+        }
+
+        [Fact]
+        public void LocalPortAfterAFailedRemoteConnect()
+        {
+            TcpListener unused = new TcpListener(IPAddress.Loopback, 0);
+            unused.Start();
+            VFRemoting.Port = ((IPEndPoint)unused.LocalEndpoint).Port;
+            unused.Stop();
+            VFArtekVariableIsi isi = Isi();
+            Assert.ThrowsAny<Exception>(() => isi.Connect(Pty("A") + "@127.0.0.1", TimeSpan.FromSeconds(1), true, false));
+            isi.Connect(Pty("A"), TimeSpan.FromSeconds(1), true, false);
+            isi.SetIsi(1.5e-11);
+            Assert.Equal(1.5e-11, m_device.Isi);
+            isi.Disconnect();
+            Assert.False(m_device.Remote);
         }
 
         [Fact]

@@ -112,9 +112,10 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 try
                 {
-                    // fire up RI server on remote machine
-                    m_RemoteServer = VFRemoting.GetRemoteObject<VFSerialPortRemoteServer>(remoteAddress);
-                    m_RemoteServer.Connect(Name, m_SerialPortDisplayName, serPort, timeOut, queryIdentity, performReset);
+                    // fire up RI server on remote machine; it is kept only once its connect succeeded
+                    VFSerialPortRemoteServer remoteServer = VFRemoting.GetRemoteObject<VFSerialPortRemoteServer>(remoteAddress);
+                    remoteServer.Connect(Name, m_SerialPortDisplayName, serPort, timeOut, queryIdentity, performReset);
+                    m_RemoteServer = remoteServer;
                 }
                 catch (System.Net.Sockets.SocketException ex)
                 {
@@ -362,11 +363,12 @@ namespace TelbeRen.ValiFrame.Instruments
 
                             try
                             {
-                                // A fresh SerialPort is built here with only address, baud,
-                                // parity, data and stop bits, so the read/write timeouts and read
-                                // buffer size set in ConnectSpecific are not carried over to the
-                                // new object.
+                                // A fresh SerialPort gets the read/write timeouts and read buffer
+                                // size that ConnectSpecific set on the first one.
                                 m_SerialPort = new SerialPort(Address, m_BaudRate, m_Parity, m_DataBits, m_StopBits);
+                                m_SerialPort.WriteTimeout = (int)TimeOut.TotalMilliseconds;
+                                m_SerialPort.ReadTimeout = (int)TimeOut.TotalMilliseconds;
+                                m_SerialPort.ReadBufferSize = m_ReadBufferSize;
                                 m_SerialPort.Open();
                                 m_SerialPort.DiscardOutBuffer();
                                 m_SerialPort.DiscardInBuffer();
@@ -406,15 +408,14 @@ namespace TelbeRen.ValiFrame.Instruments
             else
             {
                 string result = "";
-                // ReadExisting returns whatever is buffered without waiting, so this loop spins
-                // until a newline arrives and never throws a read timeout; the returned text may
-                // contain data past the first newline.
+                // ReadTo waits for the line break within the read timeout (a TimeoutException when
+                // none comes); the text up to and including it is returned.
                 do
                 {   // Reattempt reading of string until a line break is contained
-                    result += m_SerialPort.ReadExisting();
+                    result += m_SerialPort.ReadTo("\n") + "\n";
                 }while ( !result.Contains( "\n" ) );
 
-                // The logged text includes the line terminator and any data received after it.
+                // The logged text includes the line terminator.
                 Log.Internal(m_SerialPort.PortName + ": Read from " + Name + ": '" + result + "'");
 
                 return result;

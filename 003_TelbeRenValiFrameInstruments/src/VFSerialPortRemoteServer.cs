@@ -16,8 +16,8 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         public bool Connected
         {
-            // Throws NullReferenceException if read before Connect has created the instrument.
-            get { return m_SerialPortInstrument.Connected; }
+            // False until Connect has created the instrument.
+            get { return m_SerialPortInstrument != null && m_SerialPortInstrument.Connected; }
         }
 
         /// <summary>

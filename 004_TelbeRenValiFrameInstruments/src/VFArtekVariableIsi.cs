@@ -97,9 +97,16 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 return;
             }
-            // The instrument is returned to local mode while the port is still open.
-            this.SendCommand("SYST:LOC");
-            base.Disconnect();
+            // The instrument is returned to local mode while the port is still open; the port is
+            // released even when that fails.
+            try
+            {
+                this.SendCommand("SYST:LOC");
+            }
+            finally
+            {
+                base.Disconnect();
+            }
         }
         
         public void SetIsi(double isiValue)
@@ -161,8 +168,12 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // The measured duration includes the error query sent after the command.
             Stopwatch timer = Stopwatch.StartNew();
-            this.WriteString(command);
-            this.CheckForError();
+            // Under the query lock, so a concurrent query cannot take the error query's reply.
+            lock (this.m_LockObject)
+            {
+                this.WriteString(command);
+                this.CheckForError();
+            }
             timer.Stop();
             // Only the first 50 characters of the command are logged.
             base.Log.Tracing(("Duration of sending command is: " + (command.Substring(0, Math.Min(command.Length, 50)) + (" to the instrument is: " + timer.Elapsed.ToString()))));
@@ -279,9 +290,8 @@ namespace TelbeRen.ValiFrame.Instruments
                     nrOfTimesToTryToReceiveNoErrorString--;
                 }
                 while (!(tempString.Contains(this.DefaultNoErrorString) || (nrOfTimesToTryToReceiveNoErrorString <= 0)));
-                // The counter reaches exactly zero only when all 100 extra reads were used without
-                // a match, so a queue cleared on the last read still throws.
-                if ((nrOfTimesToTryToReceiveNoErrorString == 0))
+                // Thrown only when the last of the 100 extra reads still did not match.
+                if (!tempString.Contains(this.DefaultNoErrorString))
                 {
                     throw new ApplicationException((("It was expected to receive " + (this.DefaultNoErrorString + " but the instrument ")) 
                                     + (this.Name + (" was sending " + (this.m_LastErrorString + "."))))); 
