@@ -125,15 +125,9 @@ namespace TelbeRen.ValiFrame.Tests
             Assert.DoesNotContain("[", book.Replace("[i]", ""));
         }
 
-        [Fact]
-        public void GraphIsDrawnWithZedGraph()
+        static int RedPixels(VFTableData table, LineStyleType style)
         {
-            VFTableData table = Table("Graph");
-            for (int i = 1; i <= 5; i++)
-            {
-                ((VFColumnData)table.ColumnList[0]).EntryList.Add((double)i);
-                ((VFColumnData)table.ColumnList[1]).EntryList.Add(-2.0 * i);
-            }
+            table.Graph.Y1PlotList[0].LineStyle = style;
             using (Bitmap image = (Bitmap)new VFGraphZedGraph(table.Graph).GetImage())
             {
                 Assert.True(image.Width > 600);
@@ -143,8 +137,22 @@ namespace TelbeRen.ValiFrame.Tests
                     for (int y = 0; y < image.Height; y += 2)
                         if (image.GetPixel(x, y).ToArgb() == Color.Red.ToArgb())
                             red++;
-                Assert.True(red > 50);
+                return red;
             }
+        }
+
+        [Fact]
+        public void GraphIsDrawnWithZedGraph()
+        {
+            VFTableData table = Table("Graph");
+            for (int i = 1; i <= 5; i++)
+            {
+                ((VFColumnData)table.ColumnList[0]).EntryList.Add((double)i);
+                ((VFColumnData)table.ColumnList[1]).EntryList.Add(-2.0 * i);
+            }
+            int solid = RedPixels(table, LineStyleType.Solid);
+            Assert.True(solid > 50);
+            Assert.True(RedPixels(table, LineStyleType.NoLine) < solid / 2);
             using (Image image = VFGraphZedGraph.GetChartAsImage(40.9f, 30, table.Graph, false, "", ""))
                 Assert.Equal(new Size(600, 450), image.Size);
             byte[] gif = Convert.FromBase64String(VFGraphZedGraph.GetChartAsString(40, 30, table.Graph, false, false, "", ""));

@@ -68,10 +68,12 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             if (m_GraphPane.Y2Axis.IsVisible)
             {
                 // The Y2 space is measured by rendering the whole pane once to a temporary image,
-                // so this step costs a full draw.
-                textHorizontalSizeFactor += m_GraphPane.Y2Axis.CalcSpace(
-                Graphics.FromImage(m_GraphPane.GetImage()), m_GraphPane,
-                1.0f, out _);
+                // so this step costs a full draw; image and graphics are released afterwards.
+                using (Image image = m_GraphPane.GetImage())
+                using (Graphics graphics = Graphics.FromImage(image))
+                    textHorizontalSizeFactor += m_GraphPane.Y2Axis.CalcSpace(
+                    graphics, m_GraphPane,
+                    1.0f, out _);
             }
 
             // Actually increase the size of the chart
@@ -254,13 +256,13 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                 case LineStyleType.Solid:
                     return System.Drawing.Drawing2D.DashStyle.Solid;
                 case LineStyleType.DashDot:
-                    return System.Drawing.Drawing2D.DashStyle.DashDotDot;
+                    return System.Drawing.Drawing2D.DashStyle.DashDot;
                 case LineStyleType.Dashed:
                     return System.Drawing.Drawing2D.DashStyle.Dash;
                 case LineStyleType.Dotted:
                     return System.Drawing.Drawing2D.DashStyle.Dot;
                 case LineStyleType.NoLine:
-                    // NoLine still draws a solid line; only the style mapping is done here.
+                    // Only the style mapping is done here; CreateLineItem hides a NoLine line.
                     return System.Drawing.Drawing2D.DashStyle.Solid;
                 default:
                     return System.Drawing.Drawing2D.DashStyle.Solid;
@@ -411,6 +413,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             myLine.IsAntiAlias = true;
             myLine.Width = LineThicknessTranslator(plotItem.LineThickness);
             myLine.Style = LineStyleTranslator(plotItem.LineStyle);
+            myLine.IsVisible = plotItem.LineStyle != LineStyleType.NoLine;
 
             // Fill the symbols with the plot color
             lineItem.Symbol.Fill = new Fill(plotItem.PlotColor);
@@ -535,8 +538,9 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
 
             using (var ms = new System.IO.MemoryStream())
             {
-                // GetImage renders a fresh image on each call; only the stream is disposed here.
-                x.GetImage().Save(ms, ImageFormat.Gif);
+                // GetImage renders a fresh image on each call, released once it is saved.
+                using (Image image = x.GetImage())
+                    image.Save(ms, ImageFormat.Gif);
                 imageString = Convert.ToBase64String(ms.ToArray());
             }
             

@@ -128,10 +128,9 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         {
             if (DataTransferMode == DataTransferModeType.Row)
             {
-                // In row mode the page is rebuilt once per row: after the counter reaches the
-                // column count, the next entry refreshes and resets it, e.g. 3 columns refresh on
-                // the fourth call.
-                if (m_ColumnEntryCounter == TableData.ColumnHashTable.Count)
+                // In row mode the page is rebuilt once per row: the entry that completes the row
+                // refreshes and resets the counter, e.g. 3 columns refresh on every third call.
+                if (m_ColumnEntryCounter == TableData.ColumnHashTable.Count - 1)
                 {
                     UpdatePageContent();
                     m_ColumnEntryCounter = 0;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading;
 using System.Drawing;
 
@@ -267,7 +268,8 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
 
         public override bool SaveTo(string fileName)
         {
-            // The culture is changed for the calling thread and is not restored.
+            // The culture is changed for the calling thread and restored once the tables are saved.
+            CultureInfo callersCulture = Thread.CurrentThread.CurrentCulture, callersUICulture = Thread.CurrentThread.CurrentUICulture;
             VFCulture.SetCultureEnglishOnCurrentThread();
             if (m_GraphTableViews.Count == 1)
             {
@@ -287,6 +289,8 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                 VFHtmlWorkBookBuilder builder = new VFHtmlWorkBookBuilder(tableDataList, fileName);
                 builder.SaveWorkBook();
             }
+            Thread.CurrentThread.CurrentCulture = callersCulture;
+            Thread.CurrentThread.CurrentUICulture = callersUICulture;
             
             return true;
         }

@@ -167,8 +167,8 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             }
 
             VFGraphZedGraph graph = new VFGraphZedGraph(m_TableData.Graph);
-            Image image = graph.GetImage();
 
+            using (Image image = graph.GetImage())
             using (StringWriter sw = new StringWriter())
             using (HtmlTextWriter writer = new HtmlTextWriter(sw))
             {
