@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Reflection;
+using TelbeRen.ValiFrame.Base;
 using TelbeRen.ValiFrame.Devices;
 using TelbeRen.ValiFrame.Instruments;
 using Xunit;
@@ -132,10 +134,15 @@ namespace TelbeRen.ValiFrame.Tests
         }
 
         [Fact]
-        public void NoReaderInTheFolderIsFalse()
+        public void ReaderIsLoadedFromTheFolderGivenOnly()
         {
             Assert.False(aux.LoadCustomBerReader("empty\\plugin.dll"));
             Assert.Equal("", aux.CustomBerDllPath);
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            File.Copy(typeof(VFArtekVariableIsi).Assembly.Location, Path.Combine(dir, "DpCustomBerReader.dll"));
+            Assert.Throws<VFAutomationException>(() => aux.LoadCustomBerReader(dir + "\\plugin.dll"));
+            Directory.Delete(dir, true);
         }
 
         [Fact]
@@ -145,6 +152,7 @@ namespace TelbeRen.ValiFrame.Tests
             Exception e = Assert.ThrowsAny<Exception>(() => aux.GetFrequencyLockState(0));
             Assert.Contains("Could not connect to the custom BER reader", e.Message);
             Assert.True(aux.GetFrequencyLockState(0));
+            Assert.True(aux.GetInterLaneAlignState());
         }
 
         [Fact]

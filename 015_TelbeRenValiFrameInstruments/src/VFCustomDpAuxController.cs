@@ -73,9 +73,8 @@ namespace TelbeRen.ValiFrame.Instruments
 				return false;
 			}
 			
-			// The loader is given the bare file name, not the checked path, so the file that gets
-			// loaded may not be the one whose existence was just checked.
-			if (false == loader.Load(m_DllName, out creator))
+			// The loader is given the checked path, so the file loaded is the one found above.
+			if (false == loader.Load(path + m_DllName, out creator))
 			{
 				Log.Internal("Could not load '" + path + "DpCustomBerReader.dll'");
 				return false;
@@ -119,8 +118,8 @@ namespace TelbeRen.ValiFrame.Instruments
 
         public override void Disconnect()
 		{
-            // Throws if no reader was loaded, because m_CustomBerReader is still null.
-            m_CustomBerReader.Disconnect();
+            // With no reader loaded there is nothing to disconnect but the base.
+            m_CustomBerReader?.Disconnect();
             m_IsConnected = -1;
             base.Disconnect();
         }
@@ -195,6 +194,12 @@ namespace TelbeRen.ValiFrame.Instruments
 
 		public bool GetInterLaneAlignState() //Return false when not all lanes are aligned on a symbol boundary.
 		{
+			// Reported as aligned when not connected, like the lock states.
+			if ( false == IsConnected )
+			{
+				return true;
+			}
+
 			DPCD_AddressE address = DPCD_AddressE.LANE_ALIGN_STATUS_UPDATED;
 			// Bit 0 of the align status byte is the inter-lane alignment flag.
 			byte response = DpcdRead((uint)address, 1)[0];
