@@ -1,4 +1,7 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using TelbeRen.ValiFrame.Devices;
 using TelbeRen.ValiFrame.Instruments;
 using Xunit;
@@ -28,6 +31,22 @@ namespace TelbeRen.ValiFrame.Tests
                 netio.SetState(4, false);
                 Assert.False(netio.GetState(4));
                 Assert.False(device.Outlets[3]);
+            }
+        }
+
+        [Fact]
+        public void SilentDeviceTimesOut()
+        {
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 1234);
+            silent.Start();
+            try
+            {
+                Task connect = Task.Run(() => Netio().Connect("127.0.0.1;admin;secret", TimeSpan.FromSeconds(1), true, false));
+                Assert.Throws<AggregateException>(() => connect.Wait(10000));
+            }
+            finally
+            {
+                silent.Stop();
             }
         }
 

@@ -21,6 +21,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         private string m_IP;
         private string m_Username;
         private string m_Password;
+        private TimeSpan m_TimeOut;
 
         private NetworkStream m_ClientStream;
         private TcpClient m_TcpClient;
@@ -29,6 +30,7 @@ namespace TelbeRen.ValiFrame.Instruments {
             m_IP = ipAddress;
             m_Username = userName;
             m_Password = password;
+            m_TimeOut = timeOut;
         }
 
         public void TestConnection() {
@@ -38,7 +40,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         /// <summary>
         /// Each call opens its own TCP session, logs in, switches, polls and sends quit. Only
         /// SocketException is wrapped, so a bad reply or an unreached state escapes as a plain
-        /// Exception and leaves the socket open.
+        /// Exception; the socket is closed either way.
         /// </summary>
         public void SetState(int channel, int intendedState) {
             try {
@@ -53,6 +55,9 @@ namespace TelbeRen.ValiFrame.Instruments {
             }
             catch (SocketException ex) {
                 throw new VFInstrumentException("NetIO: " + ex);
+            }
+            finally {
+                m_TcpClient?.Close();
             }
         }
 
@@ -70,6 +75,9 @@ namespace TelbeRen.ValiFrame.Instruments {
             }
             catch (SocketException ex) {
                 throw new VFInstrumentException("NetIO: " + ex);
+            }
+            finally {
+                m_TcpClient?.Close();
             }
             return returnValue;
         }
@@ -90,6 +98,9 @@ namespace TelbeRen.ValiFrame.Instruments {
 
         private void ConnectToNetIO() {
             m_TcpClient = new TcpClient(m_IP, m_KShellPort);
+            // A device that stops answering fails the read or write after the given timeout.
+            m_TcpClient.ReceiveTimeout = (int)m_TimeOut.TotalMilliseconds;
+            m_TcpClient.SendTimeout = (int)m_TimeOut.TotalMilliseconds;
             m_ClientStream = m_TcpClient.GetStream();
         }
 
