@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using TelbeRen.ValiFrame.Devices;
 using TelbeRen.ValiFrame.Instruments;
 using Xunit;
@@ -28,6 +30,14 @@ namespace TelbeRen.ValiFrame.Tests
         }
 
         string Set(string key) { return ena.Settings[key]; }
+
+        static void InCommaCulture(Action job)
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { job(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
 
         [Fact]
         public void IdentityOptionsAndLimits()
@@ -98,6 +108,14 @@ namespace TelbeRen.ValiFrame.Tests
             Assert.Equal(new[] { -1.5, 0, -2.25, 0.5, -3, 1 }, vna.GetTraceData(1, 1));
             Assert.Equal(new[] { 1e9, 1.5e9, 2e9 }, vna.GetChannelFrequency(1));
             Assert.Equal(new[] { -1e-8, 0, 1e-8 }, vna.GetChannelTime(1, 1));
+            InCommaCulture(() =>
+            {
+                vna.SetTraceData(1, 1, new[] { -1.5, 0, -2.25, 0.5, -3, 1 });
+                Assert.Equal("-1.5,0,-2.25,0.5,-3,1", Set("CALC1:TRAC1:DATA:FDAT"));
+                Assert.Equal(new[] { -1.5, 0, -2.25, 0.5, -3, 1 }, vna.GetTraceData(1, 1));
+                vna.SetTimeStart(1, 1, -2.5e-9);
+                Assert.Equal("-2.5E-09", Set("CALC1:TRAC1:TRAN:TIME:STAR"));
+            });
         }
 
         [Fact]
@@ -129,6 +147,7 @@ namespace TelbeRen.ValiFrame.Tests
             Assert.Equal(new double[] { 0, -4, -1, -4, -2, -4 }, vna.GetLimitPoints(1, 1));
             vna.SetMaskLimit(1, 1, new[] { 1, 2, 1e9, 3e9, -2.5, -2.5 });
             Assert.False(vna.GetLimitTestResult(1, 1));
+            InCommaCulture(() => Assert.Equal(-2.5, vna.GetMaskLimit(1, 1)[3, 0]));
         }
 
         [Fact]

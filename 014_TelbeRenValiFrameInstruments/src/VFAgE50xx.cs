@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -98,7 +99,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":FREQ:STAR " + frequency);
+            SendCommand(":SENS" + channel + ":FREQ:STAR " + frequency.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -120,7 +121,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":FREQ:STOP " + frequency);
+            SendCommand(":SENS" + channel + ":FREQ:STOP " + frequency.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -142,7 +143,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":FREQ:CENT " + frequency);
+            SendCommand(":SENS" + channel + ":FREQ:CENT " + frequency.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -164,7 +165,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":FREQ:SPAN " + frequency);
+            SendCommand(":SENS" + channel + ":FREQ:SPAN " + frequency.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -189,8 +190,8 @@ namespace TelbeRen.ValiFrame.Instruments
             // Stop is sent before start. Setting a start frequency above the current stop first
             // would make the instrument move the stop, so this order keeps both values as given
             // when the range moves upward.
-            SendCommand(":SENS" + channel + ":FREQ:STOP " + frequencyStop);
-            SendCommand(":SENS" + channel + ":FREQ:STAR " + frequencyStart);
+            SendCommand(":SENS" + channel + ":FREQ:STOP " + frequencyStop.ToString(CultureInfo.InvariantCulture));
+            SendCommand(":SENS" + channel + ":FREQ:STAR " + frequencyStart.ToString(CultureInfo.InvariantCulture));
             SendCommand(":SENS" + channel + ":SWE:POIN " + numberOfPoints);
             SendCommand(":SENS" + channel + ":SWE:TYPE " + sweepType);
         }
@@ -312,11 +313,11 @@ namespace TelbeRen.ValiFrame.Instruments
             StringBuilder sb = new StringBuilder();
             // Every element but the last gets a trailing comma. Example: {1, 2.5, 3} becomes
             // "1,2.5,3". An empty array throws on the last-element access, and numbers are
-            // formatted in the current culture.
+            // formatted in the invariant culture, which the instrument reads.
             for (int i = 0; i < array.Length - 1; i++)
-                sb = sb.Append(array[i] + ",");
+                sb = sb.Append(array[i].ToString(CultureInfo.InvariantCulture) + ",");
 
-            sb.Append(array[array.Length - 1]);
+            sb.Append(array[array.Length - 1].ToString(CultureInfo.InvariantCulture));
             return sb.ToString();
         }
 
@@ -346,8 +347,8 @@ namespace TelbeRen.ValiFrame.Instruments
 
             for (int i = 0; i < temp.Length; i += 2)
             {
-                matrix[0, i / 2] = double.Parse(temp[i]);
-                matrix[1, i / 2] = double.Parse(temp[i + 1]);
+                matrix[0, i / 2] = double.Parse(temp[i], CultureInfo.InvariantCulture);
+                matrix[1, i / 2] = double.Parse(temp[i + 1], CultureInfo.InvariantCulture);
             }
             return matrix;
         }
@@ -357,13 +358,13 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         protected double[] CommaBlockToArray1Dim(string res)
         {
-            // Each comma-separated field is parsed with the current culture. An empty reply yields
-            // one empty field, and double.Parse fails on it.
+            // Each comma-separated field is parsed with the invariant culture. An empty reply
+            // yields one empty field, and double.Parse fails on it.
             string[] temp = res.Split(',');
             double[] array = new double[temp.Length];
             for (int i = 0; i < temp.Length; i++)
             {
-                array[i] = double.Parse(temp[i]);
+                array[i] = double.Parse(temp[i], CultureInfo.InvariantCulture);
             }
             return array;
 
@@ -378,7 +379,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":CALC" + channel + ":TRAC" + trace + ":MARK" + marker + ":X " + value);
+            SendCommand(":CALC" + channel + ":TRAC" + trace + ":MARK" + marker + ":X " + value.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -545,7 +546,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":BAND:RES " + resolution);
+            SendCommand(":SENS" + channel + ":BAND:RES " + resolution.ToString(CultureInfo.InvariantCulture));
         }
 
 
@@ -671,7 +672,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":CALC" + channel + ":FSIM:SEND:ZCON:PORT" + port + ":REAL " + impedance);
+            SendCommand(":CALC" + channel + ":FSIM:SEND:ZCON:PORT" + port + ":REAL " + impedance.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -721,7 +722,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":DISP:WIND" + channel + ":TRAC" + trace + ":Y:SCAL:RLEV " + line);
+            SendCommand(":DISP:WIND" + channel + ":TRAC" + trace + ":Y:SCAL:RLEV " + line.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -732,7 +733,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":DISP:WIND" + channel + ":TRAC" + trace + ":Y:SCAL:PDIV " + division);
+            SendCommand(":DISP:WIND" + channel + ":TRAC" + trace + ":Y:SCAL:PDIV " + division.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -967,11 +968,11 @@ namespace TelbeRen.ValiFrame.Instruments
 
             for (int i = 0; i < length; i++)
             {
-                matrix[0, i] = double.Parse(temp[i * 5 + 1]);
-                matrix[1, i] = double.Parse(temp[i * 5 + 2]);
-                matrix[2, i] = double.Parse(temp[i * 5 + 3]);
-                matrix[3, i] = double.Parse(temp[i * 5 + 4]);
-                matrix[4, i] = double.Parse(temp[i * 5 + 5]);
+                matrix[0, i] = double.Parse(temp[i * 5 + 1], CultureInfo.InvariantCulture);
+                matrix[1, i] = double.Parse(temp[i * 5 + 2], CultureInfo.InvariantCulture);
+                matrix[2, i] = double.Parse(temp[i * 5 + 3], CultureInfo.InvariantCulture);
+                matrix[3, i] = double.Parse(temp[i * 5 + 4], CultureInfo.InvariantCulture);
+                matrix[4, i] = double.Parse(temp[i * 5 + 5], CultureInfo.InvariantCulture);
             }
             return matrix;
         }
@@ -1028,10 +1029,9 @@ namespace TelbeRen.ValiFrame.Instruments
             byte[] response = QueryUInt8Array("Transfer Image", ":MMEM:TRAN? \"" + name + ".png\"");
             MemoryStream ms = new MemoryStream(response);
 
-            // Image.FromStream expects its stream to stay open while the image is in use, so
-            // closing it here can break later access to the returned image.
+            // Image.FromStream expects its stream to stay open while the image is in use, so the
+            // stream is left open for the returned image.
             Image img = Image.FromStream(ms);
-            ms.Close();
             SendCommand(":DISP:SKEY:STAT ON");
             SendCommand(":DISP:WIND" + channel + ":MAX OFF");
             SendCommand(":DISP:MAX OFF");
@@ -1058,7 +1058,6 @@ namespace TelbeRen.ValiFrame.Instruments
             MemoryStream ms = new MemoryStream(response);
 
             Image img = Image.FromStream(ms);
-            ms.Close();
             SendCommand(":DISP:SKEY:STAT ON");
             SendCommand(":DISP:MAX OFF");
             return img;
@@ -1089,7 +1088,6 @@ namespace TelbeRen.ValiFrame.Instruments
             MemoryStream ms = new MemoryStream(response2);
 
             Image img = Image.FromStream(ms);
-            ms.Close();
 
             // The PC path and the name are joined by plain concatenation, so PCpath must end with
             // a separator.
@@ -1185,8 +1183,8 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":CALC" + channel + ":MARK:FUNC:DOM:STAR " + start);
-            SendCommand(":CALC" + channel + ":MARK:FUNC:DOM:STOP " + stop);
+            SendCommand(":CALC" + channel + ":MARK:FUNC:DOM:STAR " + start.ToString(CultureInfo.InvariantCulture));
+            SendCommand(":CALC" + channel + ":MARK:FUNC:DOM:STOP " + stop.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -1219,7 +1217,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":CALC" + channel + ":TRAC" + trace + ":MARK" + marker + ":FUNC:TARG " + value);
+            SendCommand(":CALC" + channel + ":TRAC" + trace + ":MARK" + marker + ":FUNC:TARG " + value.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -1338,7 +1336,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":CALC" + channel + ":TRAC" + trace + ":TRAN:TIME:STAR " + start);
+            SendCommand(":CALC" + channel + ":TRAC" + trace + ":TRAN:TIME:STAR " + start.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -1349,7 +1347,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":CALC" + channel + ":TRAC" + trace + ":TRAN:TIME:STOP " + stop);
+            SendCommand(":CALC" + channel + ":TRAC" + trace + ":TRAN:TIME:STOP " + stop.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -1360,13 +1358,13 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return null;
             // Time points are interpolated linearly between the transform start and stop. Example:
-            // start 0, stop 4 ns, 5 points gives 0, 1, 2, 3, 4 ns. With one point the division is
-            // by zero and yields NaN.
+            // start 0, stop 4 ns, 5 points gives 0, 1, 2, 3, 4 ns. With one point the divisor is
+            // kept at 1, which gives the start time.
             double value1 = GetTimeStart(channel, trace);
             double value2 = GetTimeStop(channel, trace);
             int npoints = GetPointCount(channel);
             double[] arrPoints = new double[npoints];
-            for (int i = 0; i < npoints; i++) { arrPoints[i] = ((value2 - value1) * i) / (npoints - 1) + value1; }
+            for (int i = 0; i < npoints; i++) { arrPoints[i] = ((value2 - value1) * i) / Math.Max(npoints - 1, 1) + value1; }
             return arrPoints;
         }
 
@@ -1447,7 +1445,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 SendCommand(":CALC" + channel + ":FSIM:SEND:DEEM:PORT" + port + ":USER:FIL \"" + Path.Combine(path, file) + "\"");
                 SendCommand(":CALC" + channel + ":FSIM:SEND:DEEM:PORT" + port + " USER");
             }
-            catch (Exception) { throw new Exception("Failed to read file '" + file + "'"); }
+            catch (Exception e) { throw new Exception("Failed to read file '" + file + "'", e); }
         }
 
         /// <summary>
@@ -1462,7 +1460,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return;
             // No channel is included in this command, so the channel argument is not used.
             try { SendCommand(":CALC:EMB:S4P:DIFF" + port + ":FIL \"" + Path.Combine(path, file) + "\""); }
-            catch (Exception) { throw new Exception("Failed to read file '" + file + "'"); }
+            catch (Exception e) { throw new Exception("Failed to read file '" + file + "'", e); }
         }
 
         /// <summary>
@@ -1619,12 +1617,9 @@ namespace TelbeRen.ValiFrame.Instruments
                 // failed transfer leaves no empty folder behind.
                 byte[] filedata = QueryUInt8Array("Transfer File", ":MMEM:TRAN? \"" + Path.Combine(pathEna, file) + "\"");
                 Directory.CreateDirectory(pathPC);
-                // The stream is closed only on the success path. If a write throws, the file
-                // handle stays open until finalization.
-                FileStream _stream = File.Create(Path.Combine(pathPC, file));
-                for (int i = 0; i < filedata.Length; i++)
-                { _stream.WriteByte(filedata[i]); }
-                _stream.Close();
+                using (FileStream _stream = File.Create(Path.Combine(pathPC, file)))
+                    for (int i = 0; i < filedata.Length; i++)
+                    { _stream.WriteByte(filedata[i]); }
             }
             catch (Exception e)
             {
@@ -2039,7 +2034,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":DEL " + delay);
+            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":DEL " + delay.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -2053,7 +2048,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":Z0 " + value);
+            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":Z0 " + value.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -2064,7 +2059,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand("SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":LOSS " + loss);
+            SendCommand("SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":LOSS " + loss.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -2076,7 +2071,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":FMIN " + min);
+            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":FMIN " + min.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -2088,7 +2083,7 @@ namespace TelbeRen.ValiFrame.Instruments
             if (!Connected)
                 return;
 
-            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":FMAX " + max);
+            SendCommand(":SENS" + channel + ":CORR:COLL:CKIT:STAN" + standard + ":FMAX " + max.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
