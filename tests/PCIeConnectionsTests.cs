@@ -122,7 +122,7 @@ namespace TelbeRen.ValiFrame.Tests
             Assert.Equal("Power Out -> Power Black", wires.Last());
             Assert.Equal(new[]
             {
-                "- Connect the reference clock input ports of test fixture to the Clock Input of External Clock Source.",
+                "- Connect the reference clock input ports of test fixture to the Output of the Power Dividers.",
                 "- Connect CLK OUT and CLK OUT BAR of the External Clock Source to the Power Dividers.",
                 "- Use channel M1.DataOut1 of the M8020A as data output and M1.DataIn1 as data input.",
                 "- Mount the N9398C blocking capacitors to DATA OUT and DATA OUT BAR of M8020A.",
@@ -159,6 +159,31 @@ namespace TelbeRen.ValiFrame.Tests
                 "- Connect Channel 3 of the Power Switch to the Power Supply",
             }, Lines(setup).Skip(3).Take(9));
             Assert.Equal(@"\b - Connect the M8020A Ctrl A Output to the Aux Trig In of the DSAZ634A Oscilloscope.\b0", Lines(setup)[15]);
+        }
+
+        [Theory]
+        [InlineData("Version=Gen2;DiagramType=Calibration;BoardSetup=CBBR_CBB_CLB;", "- Plug the Compliance Load Board Gen.2 into the Compliance Base Board Gen.2")]
+        [InlineData("Version=Gen2;DiagramType=RxTest;BoardSetup=CBBR_CBB_DUT;PCIeProductType=GenericEndPoint;", "- Plug the AddIn Card DUT Gen.2 (Device under Test) into the Compliance Base Board Gen.2")]
+        [InlineData("Version=Gen2;DiagramType=RxTest;BoardSetup=CBBR_CBB_DUT;PCIeProductType=GenericEndPoint;RxSwitchModuleType=SP4T;", "- Connect Switch Rx+ and Rx- Outputs to Rx+ and Rx- of Compliance Base Board Gen.2.")]
+        [InlineData("Version=Gen2;DiagramType=Calibration;BoardSetup=CBB_CLB;ChannelMode=Long_Channel;M8048AIsiChannel=Ch2_9inch;", "- Connect Back 9.4'' D+ and 9.4'' D- of M8048A ISI Channels to Rx+ and Rx- of Compliance Base Board Gen.2.")]
+        [InlineData("Version=Gen4;DiagramType=Calibration;BoardSetup=Asic_DUT_Cal;PCIe45AsicFixture=SigPCIe4Cem;", "- Connect PCI-SIG Rev. 4 CEM Fixture Kit to ASIC replica channel.")]
+        [InlineData("Version=Gen5;DiagramType=Calibration;BoardSetup=Asic_DUT_Cal;PCIe45AsicFixture=Generic;PCIe45HwIsiTraceNumber=3;RxSwitchModuleType=SP4T;", "- Connect CEM Connector Board with Lane No. 3 to Switch Rx+ and Rx- Inputs.")]
+        [InlineData("Version=Gen4;DiagramType=Calibration;BoardSetup=CBB_CLB;PCIe45HwIsiTraceNumber=3;PCIe45MockTraceNumber=5;RxSwitchModuleType=SP4T;", "- Connect Tx+ and Tx- of Var. ISI Pair No. 3 to Switch Rx+ and Rx- Inputs.")]
+        public void BoardSetupsDescribeTheirBoardsAndWireToWhereThePointsAre(string settings, string line)
+        {
+            VFConnectionSetup setup = Setup("DataGeneratorType=JBERT_M8020A;DsoMode=Direct_1;" + settings + Channels);
+            Assert.Contains(line, Lines(setup));
+            foreach (VFConnection wire in Connections(setup.DrawingObjects))
+            {
+                var end = wire.FinalPoints.Last();
+                Assert.True(Math.Abs(end.X - wire.To.FinalLocation.X) + Math.Abs(end.Y - wire.To.FinalLocation.Y) < 0.01, wire.To.Name);
+            }
+        }
+
+        static IEnumerable<VFConnection> Connections(IEnumerable<VFDrawingObject> objects)
+        {
+            return objects.SelectMany(o => o is VFDrawingInstrument ? Connections(((VFDrawingInstrument)o).DrawingObjects)
+                : o is VFConnection && ((VFConnection)o).From != null ? new[] { (VFConnection)o } : Enumerable.Empty<VFConnection>());
         }
 
         static string Lanes(int enabled)

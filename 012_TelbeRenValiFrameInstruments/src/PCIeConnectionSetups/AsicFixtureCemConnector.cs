@@ -100,8 +100,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
             // Data outputs are always taken from the board Tx, whether or not a trace is present.
             m_DataOuputs = CemConnectorBoardTx;
-            // Runs after m_Trace is set because every description reads its TraceName; a null
-            // trace makes this throw.
+            // Runs after m_Trace is set because the descriptions read its TraceName.
             m_Description = GetDescription(config.PCIe45AsicFixture);
         }
 
@@ -129,7 +128,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             {
                 case PCIe4FixtureE.SigPCIe4Cem:
                 {
-                    return "PCI-SIG Rev. 4 CEM Fixture Kit with " + m_Trace.TraceName;
+                    return "PCI-SIG Rev. 4 CEM Fixture Kit" + (m_Trace == null ? "" : " with " + m_Trace.TraceName);
                 }
 
                 case PCIe4FixtureE.BitCemConnM8048A:

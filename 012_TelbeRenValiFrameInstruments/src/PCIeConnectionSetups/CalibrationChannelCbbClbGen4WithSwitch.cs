@@ -19,22 +19,16 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             m_DrawingObjects.Add(m_SwitchGroup);
         }
 
-        public override void PlaceElements()
-        {
-            // The switch is placed after base placement, because it needs the scaled ISI group's
-            // right edge, including the half-scale pass.
-            base.PlaceElements();
-
-            var switchX = m_VarIsiGroup.Bounds.Right + (m_SwitchGroup.Size.Width / 2f) + 10f;
-            m_SwitchGroup.SetLocation(switchX, 0);
-        }
-
         /// <summary>
         /// The switch sits between the ISI traces and the boards, which replaces the direct
         /// connection made by the base class.
         /// </summary>
         protected override void AddConnectionsFromVarIsiTraceToCbbClb()
         {
+            // The base calls this after placement, so the switch is placed here, before it is
+            // wired: it needs the scaled ISI group's right edge, including the half-scale pass.
+            var switchX = m_VarIsiGroup.Bounds.Right + (m_SwitchGroup.Size.Width / 2f) + 10f;
+            m_SwitchGroup.SetLocation(switchX, 0);
             AddConnectionsFromVarIsiTraceToSwitch();
             AddConnectionsFromSwitchToClbCbb();
         }

@@ -15,8 +15,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
         public CalibrationChannelCbbrCbbClb(PCIeConnections_VersionE version)
         {
-            // The Gen2 branch creates no CBBR, so DataInputs and the plug-in text dereference a
-            // null board for Gen2.
+            // The Gen2 branch creates no CBBR; data then enters the CBB.
             if (PCIeConnections_VersionE.Gen2 == version)
             {
                 m_CBB = new CBBGen2(SetupCreator.RootFolder);
@@ -38,7 +37,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         }
 
         public override SmaDifferentialPair DataOutputs => m_CLB.Tx;
-        public override SmaDifferentialPair DataInputs => m_CBBR.Rx;
+        public override SmaDifferentialPair DataInputs => (m_CBBR ?? m_CBB).Rx;
         public override string Description => "test fixture";
 
         public override void PlaceElements()
@@ -49,7 +48,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             m_CLB.SetLocation(140, 58);
             m_CLB.Zindex = m_CBB.Zindex + 1;
 
-            m_DescriptionBuilder.AppendLineNeutral("- Plug the " + m_CLB.Description + " into the " + m_CBB.Description + " and the " + m_CBB.Description + " into the " + m_CBBR.Description);
+            m_DescriptionBuilder.AppendLineNeutral("- Plug the " + m_CLB.Description + " into the " + m_CBB.Description + (m_CBBR == null ? "" : " and the " + m_CBB.Description + " into the " + m_CBBR.Description));
         }
     }
 }

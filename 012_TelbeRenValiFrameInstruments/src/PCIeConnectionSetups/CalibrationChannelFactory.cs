@@ -34,9 +34,9 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
                 case PCIeConnections_BoardSetupE.No_Board:
                     throw new NotImplementedException();
                 case PCIeConnections_BoardSetupE.Asic_DUT_Cal:
-                    // With a switch, only Gen4 gets the fixture-based ASIC channel; Gen5 and older
+                    // With a switch, Gen4 and Gen5 get the fixture-based ASIC channel; older
                     // generations fall through to the Gen3-and-older drawing.
-                    if (version == PCIeConnections_VersionE.Gen4)
+                    if (version == PCIeConnections_VersionE.Gen4 || version == PCIeConnections_VersionE.Gen5)
                     {
                         return new CalibrationChannelAsicGen45WithSwitch(config.PCIe45AsicFixture, config);
                     }

@@ -30,10 +30,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
         public override string DataOutputsDescription => m_DutCbbGroup.DataOutputsDescription;
 
-        /// <summary>
-        /// Reports the CBB group's input description while DataInputs is the trace's.
-        /// </summary>
-        public override string DataInputsDescription => m_DutCbbGroup.DataInputsDescription;
+        public override string DataInputsDescription => m_TraceGroup.DataInputsDescription;
 
         public override string RefClockInputsDescription => m_DutCbbGroup.RefClockInputsDescription;
 

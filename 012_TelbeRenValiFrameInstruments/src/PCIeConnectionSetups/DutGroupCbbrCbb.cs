@@ -15,8 +15,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
         public DutGroupCbbrCbb(PCIeConnections_VersionE version)
         {
-            // As with the calibration chain, Gen2 creates no CBBR, so DataInputs and the plug-in
-            // text need Gen3.
+            // As with the calibration chain, Gen2 creates no CBBR; data then enters the CBB.
             if (PCIeConnections_VersionE.Gen2 == version)
             {
                 m_Cbb = new CBBGen2(SetupCreator.RootFolder);
@@ -38,7 +37,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         }
 
         public override SmaDifferentialPair DataOutputs => m_Cbb.Tx;
-        public override SmaDifferentialPair DataInputs => m_Cbbr.Rx;
+        public override SmaDifferentialPair DataInputs => (m_Cbbr ?? m_Cbb).Rx;
         public override SmaDifferentialPair RefClockInputs => m_Cbb.RefClkIn;
         public override VFConnectionPoint PowerInput => m_Cbb.PowerIn;
         public override string Description => "test fixture";
@@ -50,7 +49,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             m_Dut.SetLocation(140, 58);
             m_Dut.Zindex = m_Cbb.Zindex + 1;
 
-            m_DescriptionBuilder.AppendLineNeutral("- Plug the " + m_Dut.Description + " (Device under Test) into the " + m_Cbb.Description + " and the " + m_Cbb.Description + " into the " + m_Cbbr.Description);
+            m_DescriptionBuilder.AppendLineNeutral("- Plug the " + m_Dut.Description + " (Device under Test) into the " + m_Cbb.Description + (m_Cbbr == null ? "" : " and the " + m_Cbb.Description + " into the " + m_Cbbr.Description));
         }
     }
 }

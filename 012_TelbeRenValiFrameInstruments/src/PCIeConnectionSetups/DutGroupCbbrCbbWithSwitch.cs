@@ -22,7 +22,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         {
             m_SwitchGroup = new SwitchGroup(SetupCreator.RootFolder);
             m_DrawingObjects.Add(m_SwitchGroup);
-            // The Gen2 branch creates no CBBR.
+            // The Gen2 branch creates no CBBR; the switch then feeds the CBB.
             if (PCIeConnections_VersionE.Gen2 == version)
             {
                 m_Cbb = new CBBGen2(SetupCreator.RootFolder);
@@ -67,12 +67,12 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         {
             m_SwitchGroup.PlaceElements();
             m_SwitchGroup.SetLocation(0f, 0f);
-            m_Cbbr.SetLocation(m_SwitchGroup.FinalSize.Width + 50f, 0f);
+            m_Cbbr?.SetLocation(m_SwitchGroup.FinalSize.Width + 50f, 0f);
             m_Cbb.SetLocation(m_SwitchGroup.FinalSize.Width + 50f, 148f);
             m_Dut.SetLocation(m_SwitchGroup.FinalSize.Width + 190f, 58f);
             // The DUT is drawn above the CBB so the card shows in front.
             m_Dut.Zindex = m_Cbb.Zindex + 1;
-            m_DescriptionBuilder.AppendLineNeutral("- Plug the " + m_Dut.Description + " (Device under Test) into the " + m_Cbb.Description + " and the " + m_Cbb.Description + " into the " + m_Cbbr.Description);
+            m_DescriptionBuilder.AppendLineNeutral("- Plug the " + m_Dut.Description + " (Device under Test) into the " + m_Cbb.Description + (m_Cbbr == null ? "" : " and the " + m_Cbb.Description + " into the " + m_Cbbr.Description));
             AddConnections();
         }
 
@@ -86,8 +86,9 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
         private VFConnection[] GetConnectionFromSwitchToCbbr()
         {
-            m_DescriptionBuilder.AppendDifferentialConnection(m_SwitchGroup.SecondaryDataOutputsDescription, m_Cbbr.RxDescription);
-            return SmaDifferentialConnection.MakeAutoShaped(m_SwitchGroup.SecondaryDataOutputs, m_Cbbr.Rx);
+            var inputBoard = m_Cbbr ?? m_Cbb;
+            m_DescriptionBuilder.AppendDifferentialConnection(m_SwitchGroup.SecondaryDataOutputsDescription, inputBoard.RxDescription);
+            return SmaDifferentialConnection.MakeAutoShaped(m_SwitchGroup.SecondaryDataOutputs, inputBoard.Rx);
         }
 
         private VFConnection[] GetConnectionFromCbbToSwitch()

@@ -35,11 +35,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
         public override string DataOutputsDescription => m_DutClbGroup.DataOutputsDescription;
 
-        /// <summary>
-        /// Reports the CLB group's input description, not the trace's, even though DataInputs is
-        /// the trace's.
-        /// </summary>
-        public override string DataInputsDescription => m_DutClbGroup.DataInputsDescription;
+        public override string DataInputsDescription => m_TraceGroup.DataInputsDescription;
 
         public override string RefClockInputsDescription => m_DutClbGroup.RefClockInputsDescription;
 

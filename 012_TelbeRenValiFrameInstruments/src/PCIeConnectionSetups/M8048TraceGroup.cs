@@ -21,7 +21,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         public M8048TraceGroup(PCIeConnectionConfiguration config)
             : base()
         {
-            // Box 002 is tested first, because short and long channel mode need it whatever
+            // Box 002 is tested first, because short and Gen3 long channel mode need it whatever
             // channel is configured.
             if (IsTraceBox002(config))
             {
@@ -51,9 +51,9 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
         private static bool IsTraceBox002(PCIeConnectionConfiguration config)
         {
-            // Short or long channel mode always needs the second box, whatever ISI channel is
-            // configured.
-            return config.ChannelMode == PCIeConnections_ChannelModeE.Long_Channel ||
+            // Short or Gen3 long channel mode always needs the second box, whatever ISI channel
+            // is configured.
+            return (config.Version == PCIeConnections_VersionE.Gen3 && config.ChannelMode == PCIeConnections_ChannelModeE.Long_Channel) ||
                    config.ChannelMode == PCIeConnections_ChannelModeE.Short_Channel ||
                    (config.M8048AIsiChannel >= PCIeConnections_M8048AIsiChannelE.Ch5_14inch &&
                     config.M8048AIsiChannel <= PCIeConnections_M8048AIsiChannelE.Ch8_34inch);

@@ -32,6 +32,8 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         {
             m_Positive = new BiasTee(SetupCreator.RootFolder);
             m_Negative = new BiasTee(SetupCreator.RootFolder);
+            m_DrawingObjects.Add(m_Positive);
+            m_DrawingObjects.Add(m_Negative);
         }
 
         public SmaDifferentialPair DataOutputs
@@ -90,10 +92,6 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             // negative one at the origin, so the two do not overlap.
             m_Positive.SetLocation(new PointF(1.5f * m_Positive.Size.Width, 1.5f * m_Positive.Size.Height));
             m_Negative.SetLocation(new PointF(0, 0));
-
-            // Added only here, so calling this again would add both tees a second time.
-            m_DrawingObjects.Add(m_Positive);
-            m_DrawingObjects.Add(m_Negative);
         }
     }
 }

@@ -142,7 +142,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
         private IEnumerable<VFConnection> GetConnectionFromDutRefClkToTriggerIn()
         {
-            m_DescriptionBuilder.AppendLineTrigger("- Connect the " + m_DutGroup.RefClockInputsDescription + " to the " + m_BertGroup.TriggerInputDescription + ".");
+            m_DescriptionBuilder.AppendLineTrigger("- Connect the " + m_DutGroup.RefClockInputsDescription + " to the " + m_BertGroup.TriggerOutputsDescription + ".");
             // The trigger step pairs the DUT clock inputs with the generator trigger outputs.
             var dataOuputsToBertConnections = SmaDifferentialConnection.MakeAutoShaped(m_DutGroup.RefClockInputs, m_BertGroup.TriggerOutputs);
 

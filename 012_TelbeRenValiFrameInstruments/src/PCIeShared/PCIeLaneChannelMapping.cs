@@ -163,8 +163,8 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeShared
         public int GetNumberOfConfiguredAnalyzerChannels()
         {
             // When mapping is off, a single analyzer channel is reported regardless of the stored
-            // map.
-            return MapLanesToInstrumentChannels ? UserSelectedAnalyzerChannelMapChannelNamesValues.Count : 1;
+            // map; lanes that share a channel count it once.
+            return MapLanesToInstrumentChannels ? GetValues(UserSelectedAnalyzerChannelMapChannelNamesValues).Distinct().Count() : 1;
         }
 
         private static string GetMappedLane(int lane, VFNumberArray1D laneNumbers, VFStringArray1D channelNames)
