@@ -407,13 +407,9 @@ namespace TelbeRen.ValiFrame.Instruments
             }
             else
             {
-                string result = "";
                 // ReadTo waits for the line break within the read timeout (a TimeoutException when
                 // none comes); the text up to and including it is returned.
-                do
-                {   // Reattempt reading of string until a line break is contained
-                    result += m_SerialPort.ReadTo("\n") + "\n";
-                }while ( !result.Contains( "\n" ) );
+                string result = m_SerialPort.ReadTo("\n") + "\n";
 
                 // The logged text includes the line terminator.
                 Log.Internal(m_SerialPort.PortName + ": Read from " + Name + ": '" + result + "'");
