@@ -30,16 +30,14 @@ namespace TelbeRen.ValiFrame.Tests
         /// <summary>Every wire, as "from -> to colour", through all groups.</summary>
         internal static List<string> Wires(IEnumerable<VFDrawingObject> objects)
         {
-            var wires = new List<string>();
-            foreach (VFDrawingObject o in objects)
-            {
-                var wire = o as VFConnection;
-                if (wire != null && wire.From != null)
-                    wires.Add(wire.From.Name + " -> " + wire.To.Name + " " + wire.LineColor.Name);
-                else if (o is VFDrawingInstrument)
-                    wires.AddRange(Wires(((VFDrawingInstrument)o).DrawingObjects));
-            }
-            return wires;
+            return Connections(objects).Select(wire => wire.From.Name + " -> " + wire.To.Name + " " + wire.LineColor.Name).ToList();
+        }
+
+        /// <summary>Every wire, through all groups.</summary>
+        static IEnumerable<VFConnection> Connections(IEnumerable<VFDrawingObject> objects)
+        {
+            return objects.SelectMany(o => o is VFDrawingInstrument ? Connections(((VFDrawingInstrument)o).DrawingObjects)
+                : o is VFConnection && ((VFConnection)o).From != null ? new[] { (VFConnection)o } : Enumerable.Empty<VFConnection>());
         }
 
         internal static string[] Lines(VFConnectionSetup setup)
@@ -178,12 +176,6 @@ namespace TelbeRen.ValiFrame.Tests
                 var end = wire.FinalPoints.Last();
                 Assert.True(Math.Abs(end.X - wire.To.FinalLocation.X) + Math.Abs(end.Y - wire.To.FinalLocation.Y) < 0.01, wire.To.Name);
             }
-        }
-
-        static IEnumerable<VFConnection> Connections(IEnumerable<VFDrawingObject> objects)
-        {
-            return objects.SelectMany(o => o is VFDrawingInstrument ? Connections(((VFDrawingInstrument)o).DrawingObjects)
-                : o is VFConnection && ((VFConnection)o).From != null ? new[] { (VFConnection)o } : Enumerable.Empty<VFConnection>());
         }
 
         static string Lanes(int enabled)
