@@ -67,7 +67,7 @@ namespace TelbeRen.ValiFrame.Instruments {
         }
 
         public int GetNumberOfChannels() {
-            return 4;
+            return VFNetIoDriver.NumberOfChannels;
         }
 
         /// <summary>
