@@ -213,8 +213,8 @@ namespace TelbeRen.ValiFrame.Instruments
       string[] keyValuePairs = trimmed.Split(new Char[] { ',' });
       foreach (string keyValue in keyValuePairs)
       {
-        string trimmed2 = keyValue.Trim(new char[] { '{', '}', ' ' });
-        string[] items = trimmed2.Split(new Char[] { ':' });
+        string trimmedPair = keyValue.Trim(new char[] { '{', '}', ' ' });
+        string[] items = trimmedPair.Split(new Char[] { ':' });
         string key = items[0].Trim(new char[] { '\"', ' ' });
         // A pair with no ':' has only one item, so this index throws.
         string value = items[1].Trim(new char[] { '\"', ' ' });
