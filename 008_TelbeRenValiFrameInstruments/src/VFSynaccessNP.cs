@@ -93,13 +93,13 @@ namespace TelbeRen.ValiFrame.Instruments {
             if (String.IsNullOrEmpty(address)) throw new VFInstrumentConnectionException("Cannot connect to Synaccess NP because no address was set.");
             base.ConnectSpecific(address, timeOut, queryIdentity, performReset);
 
-            string[] ar = Address.Split(';');
-            if (ar.Length < 3)
+            string[] parts = Address.Split(';');
+            if (parts.Length < 3)
                 throw new VFInstrumentConnectionException("Cannot connect to Synaccess NP because the address does not contain all the required parts (IP, username and password in that order, separated by ';'.");
 
-            m_IP = ar[0];
-            m_Username = ar[1];
-            m_Password = ar[2];
+            m_IP = parts[0];
+            m_Username = parts[1];
+            m_Password = parts[2];
 
             try {
                 Login();
