@@ -339,16 +339,16 @@ namespace TelbeRen.ValiFrame.Instruments
         /// </summary>
         private double[,] CommaBlockToArray(string res)
         {
-            string[] temp = res.Split(',');
+            string[] fields = res.Split(',');
 
             // Values are taken as (row 0, row 1) pairs from consecutive fields. Example: "1,2,3,4"
-            // gives [[1,3],[2,4]]. An odd field count makes temp[i+1] run past the end.
-            double[,] matrix = new double[2, temp.Length / 2];
+            // gives [[1,3],[2,4]]. An odd field count makes fields[i+1] run past the end.
+            double[,] matrix = new double[2, fields.Length / 2];
 
-            for (int i = 0; i < temp.Length; i += 2)
+            for (int i = 0; i < fields.Length; i += 2)
             {
-                matrix[0, i / 2] = double.Parse(temp[i], CultureInfo.InvariantCulture);
-                matrix[1, i / 2] = double.Parse(temp[i + 1], CultureInfo.InvariantCulture);
+                matrix[0, i / 2] = double.Parse(fields[i], CultureInfo.InvariantCulture);
+                matrix[1, i / 2] = double.Parse(fields[i + 1], CultureInfo.InvariantCulture);
             }
             return matrix;
         }
@@ -360,11 +360,11 @@ namespace TelbeRen.ValiFrame.Instruments
         {
             // Each comma-separated field is parsed with the invariant culture. An empty reply
             // yields one empty field, and double.Parse fails on it.
-            string[] temp = res.Split(',');
-            double[] array = new double[temp.Length];
-            for (int i = 0; i < temp.Length; i++)
+            string[] fields = res.Split(',');
+            double[] array = new double[fields.Length];
+            for (int i = 0; i < fields.Length; i++)
             {
-                array[i] = double.Parse(temp[i], CultureInfo.InvariantCulture);
+                array[i] = double.Parse(fields[i], CultureInfo.InvariantCulture);
             }
             return array;
 
@@ -961,18 +961,18 @@ namespace TelbeRen.ValiFrame.Instruments
             // The first field is the number of limit segments, and five values follow per segment.
             // Example: "2,a,b,c,d,e,f,g,h,i,j" fills a 5x2 matrix, with column 0 = a..e and column
             // 1 = f..j. A count of 0 gives an empty 5x0 matrix.
-            string[] temp = res.Split(',');
-            int length = int.Parse(temp[0]);
+            string[] fields = res.Split(',');
+            int length = int.Parse(fields[0]);
 
             double[,] matrix = new double[5, length];
 
             for (int i = 0; i < length; i++)
             {
-                matrix[0, i] = double.Parse(temp[i * 5 + 1], CultureInfo.InvariantCulture);
-                matrix[1, i] = double.Parse(temp[i * 5 + 2], CultureInfo.InvariantCulture);
-                matrix[2, i] = double.Parse(temp[i * 5 + 3], CultureInfo.InvariantCulture);
-                matrix[3, i] = double.Parse(temp[i * 5 + 4], CultureInfo.InvariantCulture);
-                matrix[4, i] = double.Parse(temp[i * 5 + 5], CultureInfo.InvariantCulture);
+                matrix[0, i] = double.Parse(fields[i * 5 + 1], CultureInfo.InvariantCulture);
+                matrix[1, i] = double.Parse(fields[i * 5 + 2], CultureInfo.InvariantCulture);
+                matrix[2, i] = double.Parse(fields[i * 5 + 3], CultureInfo.InvariantCulture);
+                matrix[3, i] = double.Parse(fields[i * 5 + 4], CultureInfo.InvariantCulture);
+                matrix[4, i] = double.Parse(fields[i * 5 + 5], CultureInfo.InvariantCulture);
             }
             return matrix;
         }
@@ -1084,8 +1084,8 @@ namespace TelbeRen.ValiFrame.Instruments
             Thread.Sleep(2000);
             SendCommand(":MMEM:STOR:IMAG \"" + ENApath + name + "\"");
 
-            byte[] response2 = QueryUInt8Array("Transfer Image", ":MMEM:TRAN? \"" + ENApath + name + "\"");
-            MemoryStream ms = new MemoryStream(response2);
+            byte[] response = QueryUInt8Array("Transfer Image", ":MMEM:TRAN? \"" + ENApath + name + "\"");
+            MemoryStream ms = new MemoryStream(response);
 
             Image img = Image.FromStream(ms);
 
@@ -1360,11 +1360,11 @@ namespace TelbeRen.ValiFrame.Instruments
             // Time points are interpolated linearly between the transform start and stop. Example:
             // start 0, stop 4 ns, 5 points gives 0, 1, 2, 3, 4 ns. With one point the divisor is
             // kept at 1, which gives the start time.
-            double value1 = GetTimeStart(channel, trace);
-            double value2 = GetTimeStop(channel, trace);
+            double timeStart = GetTimeStart(channel, trace);
+            double timeStop = GetTimeStop(channel, trace);
             int npoints = GetPointCount(channel);
             double[] arrPoints = new double[npoints];
-            for (int i = 0; i < npoints; i++) { arrPoints[i] = ((value2 - value1) * i) / Math.Max(npoints - 1, 1) + value1; }
+            for (int i = 0; i < npoints; i++) { arrPoints[i] = ((timeStop - timeStart) * i) / Math.Max(npoints - 1, 1) + timeStart; }
             return arrPoints;
         }
 
@@ -1690,11 +1690,11 @@ namespace TelbeRen.ValiFrame.Instruments
                 // Example: "D:\a\b" splits into {"D:", "a", "b"}. The prefixes "D:\", "D:\a\" and
                 // "D:\a\b\" are then each checked and created if missing. Empty entries from
                 // doubled or trailing backslashes are dropped.
-                string[] existingPath = path.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] pathLevels = path.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
                 StringBuilder currentPath = new StringBuilder();
-                for (int i = 0; i < existingPath.Length; i++)
+                for (int i = 0; i < pathLevels.Length; i++)
                 {
-                    currentPath.Append(existingPath[i] + @"\");
+                    currentPath.Append(pathLevels[i] + @"\");
                     if (GetDirectoryInfo(currentPath.ToString()) == "\"0,0\"")
                     {
                         SendCommand(":MMEM:MDIR \"" + currentPath + "\"");
