@@ -485,8 +485,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 return null;
 
             string res = QueryString(":SENS" + channel + ":FREQ:DATA?");
-            double[] value = CommaBlockToArray1Dim(res);
-            return value;
+            return CommaBlockToArray1Dim(res);
         }
 
         /// <summary>
