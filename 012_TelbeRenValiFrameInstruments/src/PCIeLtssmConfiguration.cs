@@ -364,16 +364,16 @@ namespace TelbeRen.ValiFrame.Instruments
             }
 
             // Suffix rule: "" for 3.0, "16" for 4.0, "32" for 5.0 and "64" for 6.0.
-            string gen4And5PresetAttributeSuffix = "";
-            if (SpecVersion == PCIeSpecVersionE.V_4_0) { gen4And5PresetAttributeSuffix = "16"; }
-            else if (SpecVersion == PCIeSpecVersionE.V_5_0) { gen4And5PresetAttributeSuffix = "32"; }
-            else if (SpecVersion >= PCIeSpecVersionE.V_6_0) { gen4And5PresetAttributeSuffix = "64"; }
+            string presetAttributeSuffix = "";
+            if (SpecVersion == PCIeSpecVersionE.V_4_0) { presetAttributeSuffix = "16"; }
+            else if (SpecVersion == PCIeSpecVersionE.V_5_0) { presetAttributeSuffix = "32"; }
+            else if (SpecVersion >= PCIeSpecVersionE.V_6_0) { presetAttributeSuffix = "64"; }
             // When cursors are used, the target preset attribute for the current version is
             // overwritten with "Cursor". This must come after the preset blocks above, or the
             // preset value written there would replace it.
             if (UseDutTxTargetCursors)
             {
-                configElement.SetAttribute("dutTxTargetPreset" + gen4And5PresetAttributeSuffix, "Cursor");
+                configElement.SetAttribute("dutTxTargetPreset" + presetAttributeSuffix, "Cursor");
                 configElement.SetAttribute("dutTxTargetPreCursor", DutTxTargetPreCursor.ToString() );
                 configElement.SetAttribute("dutTxTargetMainCursor", DutTxTargetMainCursor.ToString());
                 configElement.SetAttribute("dutTxTargetPostCursor", DutTxTargetPostCursor.ToString());
