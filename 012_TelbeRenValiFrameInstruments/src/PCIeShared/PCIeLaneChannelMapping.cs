@@ -126,7 +126,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeShared
         {
             if (MapLanesToInstrumentChannels)
             {
-                return GetMappedLane(lane, GeneratorChannelMapLaneNumberKeys, GeneratorChannelMapChannelNameValues);
+                return GetChannelMappedToLane(lane, GeneratorChannelMapLaneNumberKeys, GeneratorChannelMapChannelNameValues);
             }
             // When lanes are not mapped, every lane resolves to the first available channel, so
             // the list must not be empty.
@@ -149,7 +149,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeShared
         {
             if (MapLanesToInstrumentChannels)
             {
-                return GetMappedLane(lane, AnalyzerChannelMapLaneNumberKeys, UserSelectedAnalyzerChannelMapChannelNamesValues);
+                return GetChannelMappedToLane(lane, AnalyzerChannelMapLaneNumberKeys, UserSelectedAnalyzerChannelMapChannelNamesValues);
             }
             return availableAnalyzerChannelIdentifiers[0];
         }
@@ -167,7 +167,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeShared
             return MapLanesToInstrumentChannels ? GetValues(UserSelectedAnalyzerChannelMapChannelNamesValues).Distinct().Count() : 1;
         }
 
-        private static string GetMappedLane(int lane, VFNumberArray1D laneNumbers, VFStringArray1D channelNames)
+        private static string GetChannelMappedToLane(int lane, VFNumberArray1D laneNumbers, VFStringArray1D channelNames)
         {
             // A map counts as present if either array has content, so a one-sided map reaches the
             // length check and is reported as corrupt.
@@ -194,12 +194,12 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeShared
 
         private static List<string> GetValues(VFStringArray1D channelNames)
         {
-            var intChannelList = new List<string>();
+            var channelNameList = new List<string>();
             foreach (string val in channelNames.Value)
             {
-                intChannelList.Add(val);
+                channelNameList.Add(val);
             }
-            return intChannelList;
+            return channelNameList;
         }
 
         private static void StoreKeyValuePairs(Dictionary<int, string> dictionary, VFNumberArray1D keys, VFStringArray1D values)
