@@ -45,7 +45,7 @@ namespace PCIeShared
         ErrorRatioMeasurementResult GetErrorRatioMeasurement();
         void RestartSequencer();
         void EnableClockRecovery(bool enable);
-        void InitializeDataOutClkChannel(int laneLumber);
+        void InitializeDataOutClkChannel(int laneNumber);
         void SetCdrControl(M8000CdrControlE control);
         void EnableOutputs(bool enable);
         bool GetOverallOutputState();
