@@ -28,8 +28,8 @@ namespace TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct
         /// Nearest-preset search. A preset qualifies only when both the pre-shoot and de-emphasis
         /// differences are within tolerance. Each tolerance is the preset's own tolerance, raised
         /// to minTolerance when it is smaller. Among qualifying presets, the smallest summed
-        /// difference wins. For example, PS 0.0 with DE -4.0 fits P0 (distance 2.0, tolerance 1.5),
-        /// P1 (0.5, 1.0) and P2 (0.4, 1.5), and P2 wins. When nothing fits, the result is null.
+        /// difference wins. For example, PS 0.0 with DE -4.0 misses P0 (distance 2.0, tolerance 1.5),
+        /// fits P1 (0.5, 1.0) and P2 (0.4, 1.5), and P2 wins. When nothing fits, the result is null.
         /// </summary>
         public static PCIeTransmitterPresetE? ToPreset(double preShoot, double deEmphasis, double minTolerance = 0.05)
         {
