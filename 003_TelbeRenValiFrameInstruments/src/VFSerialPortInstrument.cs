@@ -98,7 +98,7 @@ namespace TelbeRen.ValiFrame.Instruments
             {
                 // special remote address format e.g. <serialport>@<ipadress>
                 serPort = address.Split('@')[0];
-                remoteAddress = address.Split('@')[1]; ;
+                remoteAddress = address.Split('@')[1];
             }
             else
             {
