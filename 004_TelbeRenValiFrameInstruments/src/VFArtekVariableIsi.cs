@@ -38,7 +38,7 @@ namespace TelbeRen.ValiFrame.Instruments
         protected string m_ErrorQueryString = "SYST:ERR?";
         
         public VFArtekVariableIsi() : 
-                base(m_DefaultDeviceName, m_DeviceName, 5993, 0x2F93)
+                base(m_DefaultDeviceName, m_DeviceName, m_DeviceUsbVid, m_DeviceUsbPid)
         {
 			m_model.Value = "CLE1000";
 			m_company.Value = "Artek";
