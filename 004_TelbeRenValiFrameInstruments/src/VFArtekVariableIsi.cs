@@ -276,22 +276,22 @@ namespace TelbeRen.ValiFrame.Instruments
             // no-error reply appears or 100 reads have been made.
             if (!this.m_LastErrorString.Contains(this.DefaultNoErrorString))
             {
-                string tempString = "";
+                string nextErrorString = "";
                 // The first reply that did not match is kept as the reported error; later entries
                 // are only drained so the instrument's queue ends empty.
                 do
                 {
                     this.WriteString(this.m_ErrorQueryString);
-                    tempString = base.ReadLine();
+                    nextErrorString = base.ReadLine();
                     if ((this.m_LastErrorString == ""))
                     {
-                        this.m_LastErrorString = tempString;
+                        this.m_LastErrorString = nextErrorString;
                     }
                     nrOfTimesToTryToReceiveNoErrorString--;
                 }
-                while (!(tempString.Contains(this.DefaultNoErrorString) || (nrOfTimesToTryToReceiveNoErrorString <= 0)));
+                while (!(nextErrorString.Contains(this.DefaultNoErrorString) || (nrOfTimesToTryToReceiveNoErrorString <= 0)));
                 // Thrown only when the last of the 100 extra reads still did not match.
-                if (!tempString.Contains(this.DefaultNoErrorString))
+                if (!nextErrorString.Contains(this.DefaultNoErrorString))
                 {
                     throw new ApplicationException((("It was expected to receive " + (this.DefaultNoErrorString + " but the instrument ")) 
                                     + (this.Name + (" was sending " + (this.m_LastErrorString + "."))))); 
