@@ -342,7 +342,7 @@ namespace TelbeRen.ValiFrame.Instruments
         byte[] ReadLaneAdjustRequest(int laneCount);
         byte[] ReadLinkDeviceStatusField128b132b();
         void SetDpPwrState(bool state);
-        void SetDpPwr(UInt16 something);
+        void SetDpPwr(UInt16 level);
         UInt16 GetDpPwr();
     }
 }
