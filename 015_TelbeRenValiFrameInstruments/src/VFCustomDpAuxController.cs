@@ -82,10 +82,9 @@ namespace TelbeRen.ValiFrame.Instruments
 			try
 			{
 				Log.Internal("Custom BerDll '" + path + "DpCustomBerReader.dll' loaded");
-				// A library that loads but does not implement IBerReader fails at one of these
-				// casts and surfaces as VFAutomationException rather than a false return.
-				IVFComponentClass customBerReader = (IVFComponentClass)creator.CreateInstance();
-				m_CustomBerReader = (IBerReader)customBerReader;
+				// A library that loads but does not implement IBerReader fails at this cast and
+				// surfaces as VFAutomationException rather than a false return.
+				m_CustomBerReader = (IBerReader)creator.CreateInstance();
                 // Stored only after a successful cast, so the path is empty until a reader is in
                 // place.
                 m_CustomBerDllPath = path;
@@ -396,7 +395,7 @@ namespace TelbeRen.ValiFrame.Instruments
 				// reached through DpcdWrite.
 				byte[] bufferWrite = { p, p, p, p };
 
-				DpcdWrite((DPCD_AddressE)address, bufferWrite);
+				DpcdWrite(address, bufferWrite);
 			}
 			catch ( Exception exc )
 			{
@@ -543,8 +542,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 		public void DpcdWrite(DPCD_AddressE address, byte[] buffer)
 		{
-			UInt32 val = (UInt32)address;
-			DpcdWrite(val, buffer);
+			DpcdWrite((UInt32)address, buffer);
 		}
 
 		public void DpcdWrite(uint address, byte[] buffer)
@@ -576,8 +574,7 @@ namespace TelbeRen.ValiFrame.Instruments
 
 		public byte[] DpcdRead(DPCD_AddressE address, UInt32 length)
 		{
-			UInt32 addr = (UInt32)address;
-			return DpcdRead(addr, length);
+			return DpcdRead((UInt32)address, length);
 		}
 
 		public byte[] DpcdRead(uint address, uint length)
@@ -588,8 +585,8 @@ namespace TelbeRen.ValiFrame.Instruments
 				// handle that case, as GetLaneState does.
 				return new byte[0];
 			}
-			double value1 = (double)address;
-			double value2 = (double)length;
+			double value1 = address;
+			double value2 = length;
 			byte[] result = new byte[length];
 			try
 			{
@@ -601,7 +598,7 @@ namespace TelbeRen.ValiFrame.Instruments
                 // The double's 8 raw bytes carry the data, so lengths above 8 overrun tmp and
                 // throw. Callers stay within 8 bytes.
                 byte[] tmp = BitConverter.GetBytes(value1);
-				for (int i = 0; i < (long)length; ++i)
+				for (int i = 0; i < length; ++i)
                 {
                     result[i] = tmp[i];
 				}
