@@ -445,7 +445,7 @@ namespace TelbeRen.ValiFrame.Instruments
 				{
 					// Only the first of the 8 bytes read is tested. A zero there selects the
 					// extended rate register.
-					byte[] alternateScramblerReset = DpcdRead( 0x0001, 8);
+					byte[] alternateScramblerReset = DpcdRead( DPCD_AddressE.MAX_LINK_RATE, 8);
 					if ( alternateScramblerReset [ 0 ] == 0 ) {
 
 						byte[] dpLinkBwSetExtended = new byte [ 1 ];
@@ -660,7 +660,7 @@ namespace TelbeRen.ValiFrame.Instruments
                         throw new Exception("Lane " + lane + " not supported!");
                 }
 
-                DpcdWrite(0x0270u, registerContent);
+                DpcdWrite(DPCD_AddressE.TEST_SINK, registerContent);
             }
             catch (Exception exc)
             {
