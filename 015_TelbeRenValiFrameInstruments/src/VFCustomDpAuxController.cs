@@ -445,8 +445,8 @@ namespace TelbeRen.ValiFrame.Instruments
 				{
 					// Only the first of the 8 bytes read is tested. A zero there selects the
 					// extended rate register.
-					byte[] alternateScramblerReset = DpcdRead( DPCD_AddressE.MAX_LINK_RATE, 8);
-					if ( alternateScramblerReset [ 0 ] == 0 ) {
+					byte[] maxLinkRate = DpcdRead( DPCD_AddressE.MAX_LINK_RATE, 8);
+					if ( maxLinkRate [ 0 ] == 0 ) {
 
 						byte[] dpLinkBwSetExtended = new byte [ 1 ];
 						// The enum's numeric value is written through unchanged. Values above 6
@@ -742,7 +742,7 @@ namespace TelbeRen.ValiFrame.Instruments
 			DpcdWrite ( DPCD_AddressE.SET_POWER, registerContent );
 		}
 
-		public void SetDpPwr( UInt16 something ) 
+		public void SetDpPwr( UInt16 level ) 
 		{
 			if ( false == IsConnected )
 			{
