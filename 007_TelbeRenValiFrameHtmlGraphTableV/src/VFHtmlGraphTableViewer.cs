@@ -273,17 +273,17 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             VFCulture.SetCultureEnglishOnCurrentThread();
             if (m_GraphTableViews.Count == 1)
             {
-                foreach (VFHtmlGraphTableView viewer1 in m_GraphTableViews)
+                foreach (VFHtmlGraphTableView view in m_GraphTableViews)
                 {
-                    viewer1.HtmlBuilder.RelocateToStationTemp(fileName);
+                    view.HtmlBuilder.RelocateToStationTemp(fileName);
                 }
             }
             else if (m_GraphTableViews.Count > 1)
             {
                 List<VFTableData> tableDataList = new List<VFTableData>();
-                foreach (VFHtmlGraphTableView viewer2 in m_GraphTableViews)
+                foreach (VFHtmlGraphTableView view in m_GraphTableViews)
                 {
-                    tableDataList.Add(viewer2.TableData);
+                    tableDataList.Add(view.TableData);
                 }
 
                 VFHtmlWorkBookBuilder builder = new VFHtmlWorkBookBuilder(tableDataList, fileName);
