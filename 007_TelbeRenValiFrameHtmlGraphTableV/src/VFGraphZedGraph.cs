@@ -483,17 +483,17 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         private void SetGrid()
         {
             // Only major grid lines are enabled, on X and Y1; Y2 draws no grid.
-            MajorGrid minorGrid = m_GraphPane.XAxis.MajorGrid;
-            minorGrid.IsVisible = true;
-            minorGrid.Color = Color.LightGray;
-            minorGrid.PenWidth = 2;
-            minorGrid.DashOff = 0;
+            MajorGrid xGrid = m_GraphPane.XAxis.MajorGrid;
+            xGrid.IsVisible = true;
+            xGrid.Color = Color.LightGray;
+            xGrid.PenWidth = 2;
+            xGrid.DashOff = 0;
 
-            MajorGrid majorGrid = m_GraphPane.YAxis.MajorGrid;
-            majorGrid.IsVisible = true;
-            majorGrid.Color = Color.LightGray;
-            majorGrid.PenWidth = 2;
-            majorGrid.DashOff = 0;
+            MajorGrid yGrid = m_GraphPane.YAxis.MajorGrid;
+            yGrid.IsVisible = true;
+            yGrid.Color = Color.LightGray;
+            yGrid.PenWidth = 2;
+            yGrid.DashOff = 0;
         }
 
         private void SetXAxisLabel(string label)
