@@ -451,7 +451,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
                     continue;
                 }
                 // Y values use the column multiplier, while X values use the axis multiplier.
-                yValues[i] = (double)plotItem.YColumn.EntryList[i] * (double)plotItem.YColumn.Multiplier;
+                yValues[i] = (double)plotItem.YColumn.EntryList[i] * plotItem.YColumn.Multiplier;
             }
 
             return yValues;
@@ -464,11 +464,11 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             {
                 if (plotItem.XColumn.EntryType == ColumnEntryType.Numeric)
                 {
-                    xValues[i] = (double)plotItem.XColumn.EntryList[i] * (double)m_GraphData.XAxis.Multiplier;
+                    xValues[i] = (double)plotItem.XColumn.EntryList[i] * m_GraphData.XAxis.Multiplier;
                 }
                 else
                 {
-                    xValues[i] = Convert.ToDouble(plotItem.XColumn.EntryList[i]) * (double)m_GraphData.XAxis.Multiplier;
+                    xValues[i] = Convert.ToDouble(plotItem.XColumn.EntryList[i]) * m_GraphData.XAxis.Multiplier;
                 }
             }
 
