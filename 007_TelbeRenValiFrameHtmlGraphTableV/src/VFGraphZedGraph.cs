@@ -366,13 +366,11 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
 
         private void SetYAxisScale(double min, double max)
         {
-            Axis yAxis = m_GraphPane.YAxis;
-            SetYAxisScale(yAxis, min, max);
+            SetYAxisScale(m_GraphPane.YAxis, min, max);
         }
         private void SetY2AxisScale(double min, double max)
         {
-            Axis y2Axis = m_GraphPane.Y2Axis;
-            SetYAxisScale(y2Axis, min, max);
+            SetYAxisScale(m_GraphPane.Y2Axis, min, max);
         }
 
         /// <summary>

@@ -347,12 +347,11 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         private int GetCompletedRows()
         {
             // Get the number of rows that are complete for all columns
-            int completedRows = m_TableData.ColumnList
+            return m_TableData.ColumnList
                 .Cast<VFColumnData>()
                 .Select(column => column.EntryList.Count)
                 .DefaultIfEmpty(0)
                 .Min();
-            return completedRows;
         }
 
         /// <summary>
