@@ -401,8 +401,8 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         private LineItem CreateLineItem(VFPlotData plotItem)
         {
             SymbolType markerSymbol = MarkerTranslator(plotItem.Marker);
-            double[] x = GetXAchsisValues(plotItem);
-            double[] y = GetYAchsisValues(plotItem);
+            double[] x = GetXAxisValues(plotItem);
+            double[] y = GetYAxisValues(plotItem);
 
             var lineItem = new LineItem(plotItem.Name, x, y, plotItem.PlotColor, markerSymbol);
 
@@ -425,7 +425,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             return lineItem;
         }
 		
-		private double[] GetYAchsisValues(VFPlotData plotItem)
+		private double[] GetYAxisValues(VFPlotData plotItem)
         {
             double[] yValues = new double[plotItem.YColumn.EntryList.Count];
 
@@ -455,7 +455,7 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
             return yValues;
         }
 
-        private double[] GetXAchsisValues(VFPlotData plotItem)
+        private double[] GetXAxisValues(VFPlotData plotItem)
         {
             double[] xValues = new double[plotItem.XColumn.EntryList.Count];
             for (int i = 0; i < plotItem.XColumn.EntryList.Count; i++)
