@@ -518,26 +518,26 @@ namespace TelbeRen.ValiFrame.HtmlGraphTableViewer
         public static Image GetChartAsImage(float widthInMm, float heightInMm, VFGraphData graphData,
             bool useRigidBoundaries, string title, string subtitle)
         {
-            var x = new VFGraphZedGraph(graphData);
+            var graph = new VFGraphZedGraph(graphData);
             // The integer cast happens before multiplying, so fractions of a millimetre are
             // dropped: 100.9 mm gives 100 * 15 = 1500 pixels.
-            x.SetGraphSize((int)widthInMm * 15, (int)heightInMm * 15);
-            return x.GetImage();
+            graph.SetGraphSize((int)widthInMm * 15, (int)heightInMm * 15);
+            return graph.GetImage();
         }
 
         [SuppressMessage("Microsoft.Usage", "CA2202:Do not dispose objects multiple times", Justification = "This is a reviewed exception where the Image is needed outside the using-clause.")]
         public static string GetChartAsString(float widthInMm, float heightInMm, VFGraphData graphData, 
             bool useRigidBoundaries, bool showUncertainties, string title, string subtitle)
         {
-            var x = new VFGraphZedGraph(graphData);
-            x.SetGraphSize((int)widthInMm * 15, (int)heightInMm * 15);
+            var graph = new VFGraphZedGraph(graphData);
+            graph.SetGraphSize((int)widthInMm * 15, (int)heightInMm * 15);
 
             string imageString;
 
             using (var ms = new System.IO.MemoryStream())
             {
                 // GetImage renders a fresh image on each call, released once it is saved.
-                using (Image image = x.GetImage())
+                using (Image image = graph.GetImage())
                     image.Save(ms, ImageFormat.Gif);
                 imageString = Convert.ToBase64String(ms.ToArray());
             }
