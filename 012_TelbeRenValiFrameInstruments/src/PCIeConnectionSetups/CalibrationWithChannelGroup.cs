@@ -55,7 +55,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             // The generator sits at least 20 below the caption and low enough that its bottom
             // lines up with a taller oscilloscope. Example: caption 30, oscilloscope 200,
             // generator 120 gives max(50, 80) = 80.
-            float bertGroupYMin = (float)VFMath.Max(m_CaptionGroup.Size.Height + 20, m_DsoGroup.Size.Height - m_BertGroup.Size.Height);
+            float bertGroupYMin = VFMath.Max(m_CaptionGroup.Size.Height + 20, m_DsoGroup.Size.Height - m_BertGroup.Size.Height);
             m_BertGroup.SetLocation(0, bertGroupYMin);
 
             // The oscilloscope is 100 right of the generator with its bottom aligned to the

@@ -118,7 +118,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			m_UseTtc = config.UseM8040TransitionTimeConverter;
 			m_AreAwgOutputsAvailable = config.CoupledAwgOutputChannelIdentifiers.Count > 0;
 			m_RequireAwgBlockingCaps = config.DataGeneratorType == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.DataGeneratorE.JBERT_M8020A;
-			m_DrawingObjects.Add((TelbeRen.ValiFrame.Base.Drawing.VFDrawingObject)(object)m_M8000A);
+			m_DrawingObjects.Add((TelbeRen.ValiFrame.Base.Drawing.VFDrawingObject)m_M8000A);
 		}
 
 		/// <summary>

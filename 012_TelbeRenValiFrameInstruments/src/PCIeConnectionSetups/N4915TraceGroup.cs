@@ -40,7 +40,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             }
 
             m_DataOutputs = m_N4915A.Back_RightSide;
-            this.m_DrawingObjects.Add((VFDrawingObject)this.m_N4915A);
+            this.m_DrawingObjects.Add(this.m_N4915A);
             this.m_Description = this.m_N4915A.Description;
         }
 

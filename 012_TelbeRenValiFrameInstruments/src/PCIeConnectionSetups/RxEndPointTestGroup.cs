@@ -46,14 +46,14 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             m_PowerSupplyGroup.PlaceElements();
 
             m_CaptionGroup.SetLocation(0, 0);
-            m_BertGroup.SetLocation(0, (float)m_CaptionGroup.FinalBounds.Bottom + 20);
+            m_BertGroup.SetLocation(0, m_CaptionGroup.FinalBounds.Bottom + 20);
             // The DUT is centered horizontally on the generator's right edge and placed 50 units
             // below the generator.
-            m_DutGroup.SetLocation((float)m_BertGroup.FinalBounds.Right - m_DutGroup.FinalSize.Width / 2, (float)m_BertGroup.FinalBounds.Bottom + 50);
+            m_DutGroup.SetLocation(m_BertGroup.FinalBounds.Right - m_DutGroup.FinalSize.Width / 2, m_BertGroup.FinalBounds.Bottom + 50);
 
             // The power supply goes right of the generator, 40 units clear of it, or further right
             // when needed so its output sits at least 50 units right of the DUT power input.
-            m_PowerSupplyGroup.SetLocation(Math.Max((float)m_BertGroup.FinalBounds.Right + 40, (float)m_DutGroup.PowerInput.FinalLocation.X + 50 - m_PowerSupplyGroup.PowerOutput.FinalLocation.X), m_BertGroup.FinalBounds.Top);
+            m_PowerSupplyGroup.SetLocation(Math.Max(m_BertGroup.FinalBounds.Right + 40, m_DutGroup.PowerInput.FinalLocation.X + 50 - m_PowerSupplyGroup.PowerOutput.FinalLocation.X), m_BertGroup.FinalBounds.Top);
 
         }
 

@@ -160,7 +160,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			// whose bottom is aligned to the generator's bottom, from going above 0. Example:
 			// caption 80, scope 500, generator 300 gives max(100, 200) = 200, so the scope top
 			// lands at 200 + 300 - 500 = 0.
-			float y = (float)VFMath.Max(new float[] { m_CaptionGroup.Size.Height + 20.0f, m_DsoGroup.Size.Height - m_BertGroup.Size.Height });
+			float y = VFMath.Max(new float[] { m_CaptionGroup.Size.Height + 20.0f, m_DsoGroup.Size.Height - m_BertGroup.Size.Height });
 			m_BertGroup.SetLocation(0.0f, y);
 
 			m_DsoGroup.SetLocation(m_BertGroup.FinalBounds.Right + 100.0f, m_BertGroup.FinalBounds.Bottom - m_DsoGroup.Size.Height);
