@@ -52,14 +52,13 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
         private bool UseDifferentialProbe(DsoDiffConnectionE connection)
         {
-            var result = connection == DsoDiffConnectionE.DiffSingleEnded ||
+            return connection == DsoDiffConnectionE.DiffSingleEnded ||
                          connection == DsoDiffConnectionE.DiffSingleEndedHighPass ||
                          connection == DsoDiffConnectionE.DiffSingleEndedLowPass ||
                          connection == DsoDiffConnectionE.DiffSingleEndedBandPass ||
                          connection == DsoDiffConnectionE.CommonModeSingleEnded ||
                          connection == DsoDiffConnectionE.CommonModeSingleEndedHighPass ||
                          connection == DsoDiffConnectionE.CommonModeSingleEndedLowPass;
-            return result;
         }
 
         /// <summary>

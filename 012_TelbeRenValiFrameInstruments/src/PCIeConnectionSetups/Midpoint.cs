@@ -18,16 +18,13 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         /// </summary>
         public Midpoint(SmaDifferentialPair pairFrom, SmaDifferentialPair pairTo)
         {
-            var ratio = 0.5f;
             float xMidOffset, yMidOffset;
             // Example: if the positive X moves 40 and the negative X moves 60, then xMid is 20,
             // xMidOffset is 30, and the negative point sits at X = -10.
-            var xMid = ratio * (pairTo.Positive.FinalLocation.X - pairFrom.Positive.FinalLocation.X);
-            ratio = 0.5f;
-            xMidOffset = ratio * (pairTo.Negative.FinalLocation.X - pairFrom.Negative.FinalLocation.X);
+            var xMid = 0.5f * (pairTo.Positive.FinalLocation.X - pairFrom.Positive.FinalLocation.X);
+            xMidOffset = 0.5f * (pairTo.Negative.FinalLocation.X - pairFrom.Negative.FinalLocation.X);
             var yMid = 0.5f * (pairTo.Positive.FinalLocation.Y - pairFrom.Positive.FinalLocation.Y);
-            ratio = 0.5f;
-            yMidOffset = ratio * (pairTo.Negative.FinalLocation.Y - pairFrom.Negative.FinalLocation.Y);
+            yMidOffset = 0.5f * (pairTo.Negative.FinalLocation.Y - pairFrom.Negative.FinalLocation.Y);
             var cpPositive = new VFConnectionPoint(0, 0, "Midpoint Positive");
             var cpNegative = new VFConnectionPoint(xMid - xMidOffset, yMid - yMidOffset, "Midpoint Negative");
             m_DataInputs = new SmaDifferentialPair(cpPositive, cpNegative);

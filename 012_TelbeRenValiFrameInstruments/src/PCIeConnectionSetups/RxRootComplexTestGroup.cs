@@ -130,13 +130,11 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             refClockConnection.AddBendPointsVertical();
             // The empty second connection keeps the result at two entries, like a differential
             // pair.
-            var dataOuputsToBertConnections = new List<VFConnection>()
+            return new List<VFConnection>()
             {
                 refClockConnection,
                 new VFConnection()
             };
-
-            return dataOuputsToBertConnections;
         }
 
 
@@ -144,9 +142,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         {
             m_DescriptionBuilder.AppendLineTrigger("- Connect the " + m_DutGroup.RefClockInputsDescription + " to the " + m_BertGroup.TriggerOutputsDescription + ".");
             // The trigger step pairs the DUT clock inputs with the generator trigger outputs.
-            var dataOuputsToBertConnections = SmaDifferentialConnection.MakeAutoShaped(m_DutGroup.RefClockInputs, m_BertGroup.TriggerOutputs);
-
-            return dataOuputsToBertConnections;
+            return SmaDifferentialConnection.MakeAutoShaped(m_DutGroup.RefClockInputs, m_BertGroup.TriggerOutputs);
         }
 
         private IEnumerable<VFConnection> GetConnectionsFromPowerSupplyToDut()
