@@ -47,7 +47,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
             // Scaled once here at a fixed width of 480, so placement later works with the scaled
             // size.
-            m_Dso.ScaleToWidth(480);
+            m_Dso.ScaleToWidth(PCIeConnections.DefaultInstrumentWidth);
         }
 
         private bool UseDifferentialProbe(DsoDiffConnectionE connection)

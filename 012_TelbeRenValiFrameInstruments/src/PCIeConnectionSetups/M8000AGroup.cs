@@ -204,7 +204,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 		{
 			m_M8000A.PlaceElements();
 
-			this.M8000.ScaleToWidth(480);
+			this.M8000.ScaleToWidth(PCIeConnections.DefaultInstrumentWidth);
 			m_DescriptionBuilder.Append(m_M8000A.ConnectionInstructions);
 			if (m_PowerDivider != null)
 			{

@@ -312,9 +312,9 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
     {
         private const int NumberOfOutputs = 6;
         public SwitchModuleSP6TBTerminated(string root, string namePrefix, int slotNumber)
-            : base(@"Instruments\SP6TBTerminatedModule_Slot.vfi", root, 6, namePrefix, slotNumber)
+            : base(@"Instruments\SP6TBTerminatedModule_Slot.vfi", root, NumberOfOutputs, namePrefix, slotNumber)
         {
-            InitializeFromVfiFile(6);
+            InitializeFromVfiFile(NumberOfOutputs);
         }
     }
     public class SwitchModuleSP6TBUnterminated : SwitchModule
