@@ -44,8 +44,8 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
             // The BERT goes below the caption with a 20-unit gap, or lower if the scope is taller,
             // so their bottoms align. For example, a caption of 40, a scope of 300 and a BERT of
             // 200 give max(60, 100) = 100.
-            float whatsLarger = VFMath.Max(m_CaptionGroup.Size.Height + 20, (m_DsoGroup.Size.Height - m_BertGroup.Size.Height));
-            m_BertGroup.SetLocation(0, whatsLarger);
+            float bertGroupYMin = VFMath.Max(m_CaptionGroup.Size.Height + 20, (m_DsoGroup.Size.Height - m_BertGroup.Size.Height));
+            m_BertGroup.SetLocation(0, bertGroupYMin);
             // The scope sits 100 units right of the BERT with its bottom edge on the BERT's
             // bottom.
             m_DsoGroup.SetLocation(m_BertGroup.FinalBounds.Right + 100, m_BertGroup.FinalBounds.Bottom - m_DsoGroup.Size.Height);

@@ -271,9 +271,9 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 				// The redriver is a quarter of the generator width, starting 40% across and 10
 				// units below its bottom edge.
 				m_Redriver.ScaleToWidth(this.M8000.FinalSize.Width / 4);
-				float m8041Left = this.M8000.FinalLocation.X + this.M8000.FinalSize.Width * 0.4f;
-				float m8041Top = this.M8000.FinalBounds.Bottom + 10;
-				m_Redriver.SetLocation(m8041Left, m8041Top);
+				float redriverLeft = this.M8000.FinalLocation.X + this.M8000.FinalSize.Width * 0.4f;
+				float redriverTop = this.M8000.FinalBounds.Bottom + 10;
+				m_Redriver.SetLocation(redriverLeft, redriverTop);
 
 				if(m_RedriverPowerDivider != null)
 				{
