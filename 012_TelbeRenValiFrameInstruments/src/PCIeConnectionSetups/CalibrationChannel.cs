@@ -6,10 +6,10 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 	/// Calibration fixture that is both an SMA data receiver and transmitter; the default
 	/// descriptions are built from Description.
 	/// </summary>
-	public abstract class CalibrationChannel : TelbeRen.ValiFrame.Base.Drawing.Group, ISmaDataReceiver, ISmaDataTransmitter, IDescribable
+	public abstract class CalibrationChannel : Group, ISmaDataReceiver, ISmaDataTransmitter, IDescribable
 	{
-		public abstract TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair DataInputs { get; }
-		public abstract TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair DataOutputs { get; }
+		public abstract SmaDifferentialPair DataInputs { get; }
+		public abstract SmaDifferentialPair DataOutputs { get; }
 		public abstract string Description { get; }
 
 		public virtual string DataOutputsDescription

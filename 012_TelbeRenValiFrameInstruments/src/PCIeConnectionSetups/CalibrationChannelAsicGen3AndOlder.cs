@@ -1,5 +1,4 @@
 using TelbeRen.ValiFrame.Base.Drawing;
-using TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups;
 
 namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 {

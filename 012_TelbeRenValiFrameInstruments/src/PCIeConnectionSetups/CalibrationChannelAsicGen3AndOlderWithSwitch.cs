@@ -20,7 +20,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			m_DrawingObjects.Add(m_ReplicaChannelBoard);
 		}
 
-		public override TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair DataInputs
+		public override SmaDifferentialPair DataInputs
 		{
 			get
 			{
@@ -36,7 +36,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			}
 		}
 
-		public override TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair DataOutputs
+		public override SmaDifferentialPair DataOutputs
 		{
 			get { return m_ReplicaChannelBoard.ReplicaChannelOutputs; }
 		}
@@ -70,7 +70,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
 		public override void AddConnections()
 		{
-			this.DrawingObjects.AddObjects(TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialConnection.MakeAutoShaped(
+			this.DrawingObjects.AddObjects(SmaDifferentialConnection.MakeAutoShaped(
 				m_SwitchGroup.SecondaryDataOutputs,
 				m_ReplicaChannelBoard.ReplicaChannelInputs));
 

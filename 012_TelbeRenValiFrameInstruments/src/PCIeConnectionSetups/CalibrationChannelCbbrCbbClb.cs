@@ -1,5 +1,4 @@
 using TelbeRen.ValiFrame.Base.Drawing;
-using TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups;
 using TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
 
 namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups

@@ -17,11 +17,11 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
         {
             // Only generic add-in cards and generic root complexes are handled; any other product
             // type throws NotImplementedException with the type name.
-            if (config.PCIeProductType == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeProductTypeE.GenericEndPoint)
+            if (config.PCIeProductType == PCIeProductTypeE.GenericEndPoint)
             {
                 m_DutCemGroup = new DutGroupCbb(config.Version, isM2);
             }
-            else if (config.PCIeProductType == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeProductTypeE.GenericRootComplex)
+            else if (config.PCIeProductType == PCIeProductTypeE.GenericRootComplex)
             {
                 m_DutCemGroup = new DutGroupClb(config.Version, isM2);
             }

@@ -1,6 +1,5 @@
 using System.Drawing;
 using TelbeRen.ValiFrame.Base.Drawing;
-using TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups;
 using TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
 
 namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
