@@ -1,5 +1,8 @@
 using System.Linq;
 
+using TelbeRen.ValiFrame.Base.Drawing;
+using TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct;
+
 namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 {
 	/// <summary>
@@ -11,26 +14,26 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 	{
 		#region Member Fields
 
-		private readonly TelbeRen.ValiFrame.Base.Drawing.IM8000 m_M8000A;
+		private readonly IM8000 m_M8000A;
 
-		private TelbeRen.ValiFrame.Base.Drawing.BlockingCapacitor m_BlockCapPos;
-		private TelbeRen.ValiFrame.Base.Drawing.BlockingCapacitor m_BlockCapNeg;
-		private TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair m_BlockCapOutputs;
+		private BlockingCapacitor m_BlockCapPos;
+		private BlockingCapacitor m_BlockCapNeg;
+		private SmaDifferentialPair m_BlockCapOutputs;
 		private readonly string m_BlockCapType;
 
-		private TelbeRen.ValiFrame.Base.Drawing.BlockingCapacitor m_AwgBlockCapPos;
-		private TelbeRen.ValiFrame.Base.Drawing.BlockingCapacitor m_AwgBlockCapNeg;
-		private TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair m_AwgBlockCapOutputs;
+		private BlockingCapacitor m_AwgBlockCapPos;
+		private BlockingCapacitor m_AwgBlockCapNeg;
+		private SmaDifferentialPair m_AwgBlockCapOutputs;
 		private readonly bool m_AreAwgOutputsAvailable;
 		private readonly bool m_RequireAwgBlockingCaps;
 
-		private readonly TelbeRen.ValiFrame.Base.Drawing.PowerDividerGroup m_PowerDivider;
+		private readonly PowerDividerGroup m_PowerDivider;
 
-		private TelbeRen.ValiFrame.Base.Drawing.GenericTTC m_TtcPos;
-		private TelbeRen.ValiFrame.Base.Drawing.GenericTTC m_TtcNeg;
+		private GenericTTC m_TtcPos;
+		private GenericTTC m_TtcNeg;
 		private readonly bool m_UseTtc;
 
-		private TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair m_AccessoriesConnector;
+		private SmaDifferentialPair m_AccessoriesConnector;
 		private string m_AccessoriesDescription;
 
 		private readonly TraceGroup m_TraceGroup;
@@ -43,18 +46,18 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
 		private readonly string m_AwgFirstCoupledChannelIdentifier;
 
-		private readonly TelbeRen.ValiFrame.Base.Drawing.M8047A m_Redriver;
-		private readonly TelbeRen.ValiFrame.Base.Drawing.PowerDividerGroup m_RedriverPowerDivider;
+		private readonly M8047A m_Redriver;
+		private readonly PowerDividerGroup m_RedriverPowerDivider;
 
 		#endregion
 
 		#region Constructor
 
-		private TelbeRen.ValiFrame.Base.Drawing.VFDrawingInstrument M8000
+		private VFDrawingInstrument M8000
 		{
 			get
 			{
-				return m_M8000A as TelbeRen.ValiFrame.Base.Drawing.VFDrawingInstrument;
+				return m_M8000A as VFDrawingInstrument;
 			}
 		}
 
@@ -66,13 +69,13 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 		{
 			m_M8000A = this.GetM8000(config);
 			m_IsEqTxTest = config.IsEqTxTest;
-			m_IsM8020A = config.DataGeneratorType == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.DataGeneratorE.JBERT_M8020A;
+			m_IsM8020A = config.DataGeneratorType == DataGeneratorE.JBERT_M8020A;
 			m_BlockCapType = GetBlockCapType(config.DataGeneratorType);
 
 			// No_Trace and M8041A_0G5 both leave m_UseTrace false and m_TraceGroup null, so every
 			// later trace branch is skipped.
-			if (config.Trace == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeAllTracesE.No_Trace ||
-				config.Trace == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.PCIeAllTracesE.M8041A_0G5)
+			if (config.Trace == PCIeAllTracesE.No_Trace ||
+				config.Trace == PCIeAllTracesE.M8041A_0G5)
 			{
 				// Ignore unused traces.
 			}
@@ -87,7 +90,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			// the first channel's identifier is kept for wiring.
 			if (config.CoupledAwgOutputChannelIdentifiers.Count > 0)
 			{
-				m_PowerDivider = TelbeRen.ValiFrame.Base.Drawing.PowerDividerGroup.Make(
+				m_PowerDivider = PowerDividerGroup.Make(
 					SetupCreator.RootFolder,
 					"Instruments\\Photographic\\M8045A-803.vfi",
 					"M8045A-803");
@@ -99,7 +102,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			// Calibration setups never get a redriver, because m_NeedAnalyzer is false for them.
 			if (m_NeedAnalyzer && config.UseRedriver)
 			{
-				m_Redriver = new TelbeRen.ValiFrame.Base.Drawing.M8047A(
+				m_Redriver = new M8047A(
 					SetupCreator.RootFolder,
 					config.RedriverIdentifier,
 					"Instruments\\Photographic\\M8047A.vfi");
@@ -109,29 +112,29 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 				// power divider in front of it.
 				if(m_IsEqTxTest == false)
 				{
-					m_RedriverPowerDivider = TelbeRen.ValiFrame.Base.Drawing.PowerDividerGroup.Make(TelbeRen.ValiFrame.Base.Drawing.VFRotateAction.NONE, SetupCreator.RootFolder, "Instruments\\Photographic\\M8045A-803.vfi", "");
-					m_RedriverPowerDivider.TransformPowerDividers(new TelbeRen.ValiFrame.Base.Drawing.VFTransformActions(TelbeRen.ValiFrame.Base.Drawing.VFRotateAction.ROTATE_180, TelbeRen.ValiFrame.Base.Drawing.VFMirrorAction.MIRROR_VERTICAL));
+					m_RedriverPowerDivider = PowerDividerGroup.Make(VFRotateAction.NONE, SetupCreator.RootFolder, "Instruments\\Photographic\\M8045A-803.vfi", "");
+					m_RedriverPowerDivider.TransformPowerDividers(new VFTransformActions(VFRotateAction.ROTATE_180, VFMirrorAction.MIRROR_VERTICAL));
 					this.DrawingObjects.Add(m_RedriverPowerDivider);
 				}
 			}
 
 			m_UseTtc = config.UseM8040TransitionTimeConverter;
 			m_AreAwgOutputsAvailable = config.CoupledAwgOutputChannelIdentifiers.Count > 0;
-			m_RequireAwgBlockingCaps = config.DataGeneratorType == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.DataGeneratorE.JBERT_M8020A;
-			m_DrawingObjects.Add((TelbeRen.ValiFrame.Base.Drawing.VFDrawingObject)m_M8000A);
+			m_RequireAwgBlockingCaps = config.DataGeneratorType == DataGeneratorE.JBERT_M8020A;
+			m_DrawingObjects.Add((VFDrawingObject)m_M8000A);
 		}
 
 		/// <summary>
 		/// Only M8020A and M8040A generators are supported; any other type throws
 		/// NotSupportedException from the constructor.
 		/// </summary>
-		private TelbeRen.ValiFrame.Base.Drawing.IM8000 GetM8000(PCIeConnectionConfiguration config)
+		private IM8000 GetM8000(PCIeConnectionConfiguration config)
 		{
-			if (config.DataGeneratorType == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.DataGeneratorE.JBERT_M8020A)
+			if (config.DataGeneratorType == DataGeneratorE.JBERT_M8020A)
 			{
 				return GetM8020A(config);
 			}
-			else if (config.DataGeneratorType == TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.DataGeneratorE.JBERT_M8040A)
+			else if (config.DataGeneratorType == DataGeneratorE.JBERT_M8040A)
 			{
 				return GetM8040A(config);
 			}
@@ -145,11 +148,11 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 		/// Without coupled AWG channels the plain M8020A drawing is used, otherwise the AWG variant
 		/// that exposes those channels.
 		/// </summary>
-		private TelbeRen.ValiFrame.Base.Drawing.IM8000 GetM8020A(PCIeConnectionConfiguration config)
+		private IM8000 GetM8020A(PCIeConnectionConfiguration config)
 		{
 			if (config.CoupledAwgOutputChannelIdentifiers.Count == 0)
 			{
-				return new TelbeRen.ValiFrame.Base.Drawing.M8020A(
+				return new M8020A(
 					SetupCreator.RootFolder,
 					config.DataGeneratorOutputChannelName,
 					config.DataGeneratorInputChannelName,
@@ -157,7 +160,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			}
 			else
 			{
-				return new TelbeRen.ValiFrame.Base.Drawing.M8020AAwg(
+				return new M8020AAwg(
 					SetupCreator.RootFolder,
 					config.DataGeneratorOutputChannelName,
 					config.DataGeneratorInputChannelName,
@@ -167,9 +170,9 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			}
 		}
 
-		private TelbeRen.ValiFrame.Base.Drawing.IM8000 GetM8040A(PCIeConnectionConfiguration config)
+		private IM8000 GetM8040A(PCIeConnectionConfiguration config)
 		{
-			return new TelbeRen.ValiFrame.Base.Drawing.M8040A(
+			return new M8040A(
 				SetupCreator.RootFolder,
 				config.DataGeneratorOutputChannelName,
 				config.DataGeneratorInputChannelName,
@@ -181,13 +184,13 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 		/// <summary>
 		/// Part number shown in the instructions; generator types other than these two throw.
 		/// </summary>
-		private string GetBlockCapType(TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.DataGeneratorE generatorType)
+		private string GetBlockCapType(DataGeneratorE generatorType)
 		{
 			switch (generatorType)
 			{
-				case TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.DataGeneratorE.JBERT_M8020A:
+				case DataGeneratorE.JBERT_M8020A:
 					return "N9398C";
-				case TelbeRen.ValiFrame.SerialBusProducts.PCIeProduct.DataGeneratorE.JBERT_M8040A:
+				case DataGeneratorE.JBERT_M8040A:
 					return "N9398F/G";
 				default:
 					throw new System.NotImplementedException(string.Format("{0}", generatorType));
@@ -222,7 +225,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 				m_M8000A.SelectedDataOutput.Positive.PreferredAngle = 0;
 
                 DrawingObjects.AddObjects(
-					TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialConnection.MakeAutoShaped(
+					SmaDifferentialConnection.MakeAutoShaped(
 					m_M8000A.SelectedDataOutput,
 					    m_PowerDivider.LeftConnectors));
 
@@ -231,7 +234,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
                 m_DescriptionBuilder.AppendDifferentialConnection(leftConnectorNames, powerDividerName);
 
 				DrawingObjects.AddObjects(
-					TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialConnection.MakeAutoShaped(
+					SmaDifferentialConnection.MakeAutoShaped(
 						this.CoupledAwgOutputs,
 					    m_PowerDivider.BottomConnectors));
 
@@ -304,13 +307,13 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 		/// </summary>
 		private void AddDummyRectangle(float x, float y, float width, float height)
 		{
-			var rect = new TelbeRen.ValiFrame.Base.Drawing.VFRectangleOutline();
+			var rect = new VFRectangleOutline();
 			rect.SetBounds(x, y, width, height);
 			rect.LineColor = System.Drawing.Color.Transparent;
 			this.DrawingObjects.Add(rect);
 		}
 
-		private string GetConnectorNames(TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair connectionPoint)
+		private string GetConnectorNames(SmaDifferentialPair connectionPoint)
 		{
 			return connectionPoint.Positive.Name + " and " + connectionPoint.Negative.Name;
 		}
@@ -321,20 +324,20 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 		/// </summary>
 		private void PlaceBlockingCaps()
 		{
-			TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair connector;
+			SmaDifferentialPair connector;
 			string outputConnectorDescription;
 
 			if (m_UseTtc == true)
 			{
-				m_TtcPos = TelbeRen.ValiFrame.Base.Drawing.GenericTTC.Create(m_AccessoriesConnector.Positive);
-				m_TtcNeg = TelbeRen.ValiFrame.Base.Drawing.GenericTTC.Create(m_AccessoriesConnector.Negative);
+				m_TtcPos = GenericTTC.Create(m_AccessoriesConnector.Positive);
+				m_TtcNeg = GenericTTC.Create(m_AccessoriesConnector.Negative);
 
 				m_DrawingObjects.Add(m_TtcPos);
 				m_DrawingObjects.Add(m_TtcNeg);
 
 				m_DescriptionBuilder.AppendLineNeutral("- Mount the 21 ps K+L TTCs to " + m_AccessoriesDescription + ".");
 
-				connector = new TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair(m_TtcPos.Output, m_TtcNeg.Output);
+				connector = new SmaDifferentialPair(m_TtcPos.Output, m_TtcNeg.Output);
 				outputConnectorDescription = "data ouputs of the 21 ps K+L TTCs";
 			}
 			else
@@ -347,15 +350,15 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			// the group's data outputs.
 			if(m_IsM8020A || !m_IsEqTxTest)
 			{
-				m_BlockCapPos = TelbeRen.ValiFrame.Base.Drawing.BlockingCapacitor.Create(connector.Positive);
-				m_BlockCapNeg = TelbeRen.ValiFrame.Base.Drawing.BlockingCapacitor.Create(connector.Negative);
+				m_BlockCapPos = BlockingCapacitor.Create(connector.Positive);
+				m_BlockCapNeg = BlockingCapacitor.Create(connector.Negative);
 
 				m_DrawingObjects.Add(m_BlockCapPos);
 				m_DrawingObjects.Add(m_BlockCapNeg);
 
 				m_DescriptionBuilder.AppendLineNeutral("- Mount the " + m_BlockCapType + " blocking capacitors to " + outputConnectorDescription + ".");
 
-				m_BlockCapOutputs = new TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair(m_BlockCapPos.Output, m_BlockCapNeg.Output);
+				m_BlockCapOutputs = new SmaDifferentialPair(m_BlockCapPos.Output, m_BlockCapNeg.Output);
 			}
 			else
 			{
@@ -366,17 +369,17 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			// AWG outputs get their own blocking caps only on the M8020A.
 			if (m_AreAwgOutputsAvailable && m_RequireAwgBlockingCaps)
 			{
-				TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair AwgConnector = this.CoupledAwgOutputs;
+				SmaDifferentialPair AwgConnector = this.CoupledAwgOutputs;
 
-				m_AwgBlockCapPos = TelbeRen.ValiFrame.Base.Drawing.BlockingCapacitor.Create(AwgConnector.Positive);
-				m_AwgBlockCapNeg = TelbeRen.ValiFrame.Base.Drawing.BlockingCapacitor.Create(AwgConnector.Negative);
+				m_AwgBlockCapPos = BlockingCapacitor.Create(AwgConnector.Positive);
+				m_AwgBlockCapNeg = BlockingCapacitor.Create(AwgConnector.Negative);
 
 				m_DrawingObjects.Add(m_AwgBlockCapPos);
 				m_DrawingObjects.Add(m_AwgBlockCapNeg);
 
 				m_DescriptionBuilder.AppendLineNeutral("- Mount the " + m_BlockCapType + " blocking capacitors to AWG Outputs.");
 
-				m_AwgBlockCapOutputs = new TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair(m_AwgBlockCapPos.Output, m_AwgBlockCapNeg.Output);
+				m_AwgBlockCapOutputs = new SmaDifferentialPair(m_AwgBlockCapPos.Output, m_AwgBlockCapNeg.Output);
 			}
 		}
 
@@ -389,7 +392,7 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 			if(m_UseTrace)
 			{
 				m_DescriptionBuilder.AppendDifferentialConnection("the " + m_BlockCapType + " blocking capacitors", m_TraceGroup.DataInputsDescription);
-				this.DrawingObjects.AddConnectionsOnTop(TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialConnection.MakeAutoShaped(m_BlockCapOutputs, m_TraceGroup.DataInputs));
+				this.DrawingObjects.AddConnectionsOnTop(SmaDifferentialConnection.MakeAutoShaped(m_BlockCapOutputs, m_TraceGroup.DataInputs));
 
 				this.DrawingObjects.AddConnectionsOnTop(m_TraceGroup.GetConnections());
 				m_DescriptionBuilder.Append(m_TraceGroup.ConnectionInstructions);
@@ -400,12 +403,12 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 				// The redriver output feeds the generator's own data input; this group's
 				// DataInputs then points at the redriver or its divider instead.
 				m_DescriptionBuilder.AppendDifferentialConnection(m_Redriver.DataOutputsDescription, base.DataInputsDescription);
-				this.DrawingObjects.AddObjects(TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialConnection.MakeAutoShaped(m_Redriver.DataOutputs, m_M8000A.SelectedDataInput));
+				this.DrawingObjects.AddObjects(SmaDifferentialConnection.MakeAutoShaped(m_Redriver.DataOutputs, m_M8000A.SelectedDataInput));
 
 				if (m_RedriverPowerDivider != null)
 				{
 					m_DescriptionBuilder.AppendDifferentialConnection(m_RedriverPowerDivider.DataOutputsDescription, m_Redriver.DataInputsDescription);
-					this.DrawingObjects.AddObjects(TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialConnection.MakeAutoShaped(
+					this.DrawingObjects.AddObjects(SmaDifferentialConnection.MakeAutoShaped(
 						m_RedriverPowerDivider.DataOutputs,
 						m_Redriver.DataInputs));
 				}
@@ -413,28 +416,28 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 
 			// Clock and link cabling to the analyzer only applies to the M8040A and only when not
 			// calibrating.
-			if (m_NeedAnalyzer && m_M8000A is TelbeRen.ValiFrame.Base.Drawing.M8040A)
+			if (m_NeedAnalyzer && m_M8000A is M8040A)
 			{
-				var m8040 = m_M8000A as TelbeRen.ValiFrame.Base.Drawing.M8040A;
+				var m8040 = m_M8000A as M8040A;
 				m_DescriptionBuilder.AppendLineTrigger("- Connect Clk Output of output channel to Clk Input of M8046A.");
-				DrawingObjects.Add(TelbeRen.ValiFrame.Base.Drawing.SmaConnection.MakeTriggerConnectionAutoShaped(
+				DrawingObjects.Add(SmaConnection.MakeTriggerConnectionAutoShaped(
 					m8040.SelectedDataClkOutput,
 					m8040.AnalyzerClkInput));
 
 				m_DescriptionBuilder.AppendLineTrigger("- Connect Link Output of output channel to Link Input of M8046A using the M8041-61601 cable.");
-				DrawingObjects.Add(TelbeRen.ValiFrame.Base.Drawing.SmaConnection.MakeTriggerConnectionAutoShaped(
+				DrawingObjects.Add(SmaConnection.MakeTriggerConnectionAutoShaped(
 					m8040.SelectedDataLinkOutput,
 					m8040.AnalyzerLinkInput));
 			}
 		}
 
-		public override TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair DataOutputs
+		public override SmaDifferentialPair DataOutputs
 		{ get { return m_UseTrace ? m_TraceGroup.DataOutputs : m_BlockCapOutputs; } }
 		/// <summary>
 		/// The entry point for incoming data moves upstream as accessories are added: redriver
 		/// divider, else redriver, else generator input.
 		/// </summary>
-		public override TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair DataInputs
+		public override SmaDifferentialPair DataInputs
 		{ get { return m_Redriver == null ? m_M8000A.SelectedDataInput : (m_RedriverPowerDivider == null ? m_Redriver.DataInputs : m_RedriverPowerDivider.RightConnectors); } }
 		public override string DataInputsDescription
 		{ get { return m_Redriver == null ? base.DataInputsDescription : (m_RedriverPowerDivider == null ? m_Redriver.DataInputsDescription : m_RedriverPowerDivider.SecondaryDataOutputsDescription); } }
@@ -444,25 +447,25 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 		/// differential pair; only valid when a coupled channel exists, because the identifier is
 		/// otherwise null.
 		/// </summary>
-		public TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair CoupledAwgOutputs
+		public SmaDifferentialPair CoupledAwgOutputs
 		{
 			get
 			{
-				return new TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair(
+				return new SmaDifferentialPair(
 					m_M8000A.GetCoupledAwgChannel(m_AwgFirstCoupledChannelIdentifier).Item1.Positive,
 					m_M8000A.GetCoupledAwgChannel(m_AwgFirstCoupledChannelIdentifier).Item2.Positive);
 			}
 		}
 
-		public override TelbeRen.ValiFrame.Base.Drawing.SmaDifferentialPair TriggerOutputs
+		public override SmaDifferentialPair TriggerOutputs
 		{ get { return m_M8000A.TriggerOutputs; } }
-		public override TelbeRen.ValiFrame.Base.Drawing.VFConnectionPoint FirstTriggerInput
+		public override VFConnectionPoint FirstTriggerInput
         { get { return m_M8000A.SysInA; } }
-		public override TelbeRen.ValiFrame.Base.Drawing.VFConnectionPoint RefClkInput
+		public override VFConnectionPoint RefClkInput
 		{ get { return m_M8000A.RefClkInput; } }
-		public override TelbeRen.ValiFrame.Base.Drawing.VFConnectionPoint RefClkOutput
+		public override VFConnectionPoint RefClkOutput
 		{ get { return m_M8000A.RefClkOutput; } }
-		public override TelbeRen.ValiFrame.Base.Drawing.VFConnectionPoint CtrlAOutput
+		public override VFConnectionPoint CtrlAOutput
 		{ get { return m_M8000A.CtrlAOutput; } }
 		public override string DataOutputsDescription
 		{ get { return m_UseTrace ? m_TraceGroup.DataOutputsDescription : "the " + m_BlockCapType + " blocking capacitors"; } }
@@ -475,11 +478,11 @@ namespace TelbeRen.ValiFrame.Instruments.PCIeConnectionSetups
 		/// Unused generator outputs, open trace connectors and the redriver divider's top pair,
 		/// which get terminations.
 		/// </summary>
-		public override System.Collections.Generic.List<TelbeRen.ValiFrame.Base.Drawing.VFConnectionPoint> UnterminatedConnectors
+		public override System.Collections.Generic.List<VFConnectionPoint> UnterminatedConnectors
 		{
 			get
 			{
-				var ret = new System.Collections.Generic.List<TelbeRen.ValiFrame.Base.Drawing.VFConnectionPoint>();
+				var ret = new System.Collections.Generic.List<VFConnectionPoint>();
 				ret.AddRange(m_M8000A.UnselectedDataOutputs);
 				if (m_UseTrace)
 				{
